@@ -1,0 +1,7 @@
+namespace Paris.Engine.Messaging
+{
+    public class MessageExtraInfo
+    {
+        public MessageExtraInfo() { }
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Xna.Framework;
+
+namespace Paris.Game.Data
+{
+    public class GlobalGameSettings
+    {
+        public GlobalGameSettings()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Paris.Game.Data
+{
+    public class LocData
+    {
+        public static string[] LANGUAGES = { "English", "French" };
+    }
+}
