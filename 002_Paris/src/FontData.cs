@@ -1,5 +1,4 @@
 using Paris.Engine.Graphics;
-using Paris.Engine.GUI.Entity;
 using Microsoft.Xna.Framework;
 
 namespace Paris

@@ -3,15 +3,10 @@ using System;
 using Paris.Engine.System.Leaderboards;
 using Paris.Engine.System.Localisation;
 using Paris.Game.Data;
-using Paris.Game.GameplayObject.Player;
 using Paris.System.Input;
 using Paris.Game;
-using Paris.Game.Save;
 using Paris.System.Stats;
 using Paris.Engine.Save;
-using Paris.System.AI;
-using Paris.Engine.System.Console;
-using Paris.Engine.System.Log;
 
 using Paris.Engine.Graphics;
 using Paris.Engine.System;
@@ -24,7 +19,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Paris.Engine.System.Entity;
 using System.Runtime.InteropServices;
 #endregion
 

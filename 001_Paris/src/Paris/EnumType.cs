@@ -4,7 +4,7 @@
  */
 namespace Paris
 {
-    using System;
+    using global::System;
 
     [AttributeUsage(AttributeTargets.All)]
     public class EnumType : Attribute

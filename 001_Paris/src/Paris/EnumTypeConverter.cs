@@ -7,7 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
+using global::System.ComponentModel;
 using System.Reflection;
 using Paris.Damage;
 
@@ -39,7 +39,7 @@ namespace Paris
 
         }
 
-        public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+        public override object ConvertTo(ITypeDescriptorContext context, global::System.Globalization.CultureInfo culture, object value, Type destinationType)
         {
             if (value is int && destinationType == typeof(string))
             {
@@ -62,7 +62,7 @@ namespace Paris
             return base.ConvertTo(context, culture, value, destinationType);
         }
 
-        public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
+        public override object ConvertFrom(ITypeDescriptorContext context, global::System.Globalization.CultureInfo culture, object value)
         {
             if (value is string)
             {
@@ -86,16 +86,16 @@ namespace Paris
                     m_intValue = new List<int>();
 
                     
-                    foreach (System.Attribute att in l_prop.Attributes)
+                    foreach (global::System.Attribute att in l_prop.Attributes)
                     {
 
                         
 
 
-                        if (att is Paris.EnumType)
+                        if (att is global::Paris.EnumType)
                         {
 
-                            Type enumType = ((Paris.EnumType)att).GetEnumType;
+                            Type enumType = ((global::Paris.EnumType)att).GetEnumType;
                             // Static public fields of an enum are its members; the instance field
                             // holding the value is left out.
                             FieldInfo[] fieldInfo = enumType.GetFields(BindingFlags.Static|BindingFlags.Public|BindingFlags.GetField);
@@ -111,11 +111,11 @@ namespace Paris
                                 //get fileds own attribs to look for browsable
                                 foreach (Attribute fieldAttrib in fieldInfo[i].GetCustomAttributes(true))
                                 {
-                                    if (fieldAttrib is System.ComponentModel.BrowsableAttribute)
+                                    if (fieldAttrib is global::System.ComponentModel.BrowsableAttribute)
                                     {
                                         // The last Browsable attribute found decides; a member
                                         // with none is shown.
-                                        addValue = ((System.ComponentModel.BrowsableAttribute)fieldAttrib).Browsable;
+                                        addValue = ((global::System.ComponentModel.BrowsableAttribute)fieldAttrib).Browsable;
                                     }                              
                                 }
 

@@ -24,7 +24,7 @@ namespace Paris
                 // once.
                 for (int i = 0; i < prop.Attributes.Count && !isOwnAttribType; ++i)
                 {
-                    if (prop.Attributes[i] is Paris.Engine.GameObjectAttributes)
+                    if (prop.Attributes[i] is global::Paris.Engine.GameObjectAttributes)
                     {
                         isOwnAttribType=true;
                         filterProperties.Add(prop);

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Paris.Engine.Scene;
-using Paris.Engine.Messaging.Messages;
 using Paris.System.Utilities;
 
 namespace Paris.Engine

@@ -3,17 +3,10 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Physic;
 using Paris.System.FSM;
-using Paris.System.FSM.FSM;
-using Paris.Game.Gameplay.Graph;
-using Paris.Engine.Component;
-using Paris.Game.Gameplay.ChoppyPatterns;
-using Paris.Engine.BehaviorTrees;
 using Paris.Engine.Scene;
 using Paris.Engine.System;
 using Paris.Engine.Graphics.Animations;
 using Paris.Game.Effects;
-using Paris.Game.ScoringSystem;
-using Paris.Engine.System.Debug;
 using Paris.Engine.Messaging;
 
 namespace Paris.Game.Actor
@@ -52,7 +45,7 @@ namespace Paris.Game.Actor
       
         public override bool OnCollision(RigidBody i_bodyContact)
         {
-            if((i_bodyContact.CollisionType & CollisionMask.Hole) != 0)
+            if((i_bodyContact.CollisionType & CollisionMask.HOLE) != 0)
             {
                 m_fsm.ChangeState(StateDead);
             }
@@ -78,9 +71,9 @@ namespace Paris.Game.Actor
         {
             base.CreateBody();
 
-            BodyComponent.CollisionType = CollisionMask.Player;
-            BodyComponent.CollideWith = CollisionMask.Enemy | CollisionMask.Hole;
-            BodyComponent.CollideWithTiles = PlayfieldMask.Obstacle | PlayfieldMask.NoFly;
+            BodyComponent.CollisionType = CollisionMask.CHOPPER;
+            BodyComponent.CollideWith = CollisionMask.ENEMY | CollisionMask.HOLE;
+            BodyComponent.CollideWithTiles = PlayfieldMask.ALL | PlayfieldMask.CHOPPER;
         }
  
         public override void Render()
@@ -173,10 +166,10 @@ namespace Paris.Game.Actor
         {
             switch (i_stateStep)
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Animator.CurrentAnimation = 0;
                     break;
-                case FSM.StateStep.Do:
+                case FSM.StateStep.SS_Tick:
                     GameInfo.Singleton.ChoppyBatteryLevel -= CHOPPIE_BATTERY_DRAIN_SPEED * (float)i_gameTime.ElapsedGameTime.TotalSeconds;
                     UpdateControlInput(i_gameTime);
                     UpdateTilt(i_gameTime);
@@ -197,11 +190,11 @@ namespace Paris.Game.Actor
         {
             switch (i_stateStep)
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     BodyComponent.Enabled = false;
                     GameInfo.Singleton.ChoppyBatteryLevel = CHOPPIE_SPEED;
                     break;
-                case FSM.StateStep.Do:
+                case FSM.StateStep.SS_Tick:
                     break;
             }
         }
@@ -210,11 +203,11 @@ namespace Paris.Game.Actor
         {
             switch (i_stateStep)
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Active = false;
                     SendMessageAll((int)MessageType.GameOver, new GameOverParams(Position2D));
                     break;
-                case FSM.StateStep.Do:
+                case FSM.StateStep.SS_Tick:
                     break;
             }
         }

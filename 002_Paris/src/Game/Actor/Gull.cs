@@ -1,17 +1,17 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Paris.Engine.Context;
-using Paris.Engine.GameObject;
-using Paris.Engine.Graphics.Animations;
-using Paris.System.Helper;
-using Paris.Engine;
-using Paris.Engine.Messaging;
-using Paris.Engine.Physic;
+using global::Paris.Engine.Context;
+using global::Paris.Engine.GameObject;
+using global::Paris.Engine.Graphics.Animations;
+using global::Paris.System.Helper;
+using global::Paris.Engine;
+using global::Paris.Engine.Messaging;
+using global::Paris.Engine.Physic;
 using Paris.Game.Actor.Projectiles;
 
 namespace Paris.Game.Actor
 {
-    public class Gull:Paris.Engine.Actor2d
+    public class Gull:global::Paris.Engine.Actor2d
     {
         private static readonly Vector3 GULL_GRAVITY_MAX = new Vector3(0, 150, 0);
         private static readonly Vector3 GULL_GRAVITY = new Vector3(0, 60, 0);
@@ -22,7 +22,7 @@ namespace Paris.Game.Actor
         {
             base.Reset();
 
-            BodyComponent.CollideWith = CollisionMask.Projectile;
+            BodyComponent.CollideWith = CollisionMask.PROJECTILE;
             Animator.VerticalFlipped = false;
             m_bDead = false;
 
@@ -37,7 +37,7 @@ namespace Paris.Game.Actor
                 case MessageType.Die:
                     if (!m_bDead)
                     {
-                        m_fsm.ChangeState(new Paris.System.FSM.FSM.State(StateDie));
+                        m_fsm.ChangeState(new global::Paris.System.FSM.FSM.State(StateDie));
                     }
                 break;
             }
@@ -48,7 +48,7 @@ namespace Paris.Game.Actor
             base.CreateBody();
             if (BodyComponent != null)
             {
-                BodyComponent.CollisionType = CollisionMask.Propulsed;
+                BodyComponent.CollisionType = CollisionMask.PROPULSED;
             }
         }
         
@@ -58,7 +58,7 @@ namespace Paris.Game.Actor
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.ENTER:
+                case System.FSM.FSM.StateStep.SS_Constructor:
                     Animator.CurrentAnimation = 0;
                     Animator.Paused = false;
                     Animator.HorizontalFlipped = true;
@@ -69,10 +69,10 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case System.FSM.FSM.StateStep.TICK:
+                case System.FSM.FSM.StateStep.SS_Tick:
                     if (IsVisibleOnScreen())
                     {
-                        m_fsm.ChangeState(new Paris.System.FSM.FSM.State(StateFly));
+                        m_fsm.ChangeState(new global::Paris.System.FSM.FSM.State(StateFly));
                     }
                     break;
             }
@@ -82,7 +82,7 @@ namespace Paris.Game.Actor
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.ENTER:
+                case System.FSM.FSM.StateStep.SS_Constructor:
                     BodyComponent.Displacement.MaxSpeed = new Vector3(GULL_SPEED, 0, 0);
                     BodyComponent.Displacement.Speed = new Vector3(GULL_SPEED, 0, 0);
                     BodyComponent.Enabled = true;
@@ -94,11 +94,11 @@ namespace Paris.Game.Actor
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.ENTER:
+                case System.FSM.FSM.StateStep.SS_Constructor:
                     BodyComponent.Displacement.Speed = Vector3.Zero;
                     BodyComponent.Displacement.MaxSpeed = GULL_GRAVITY_MAX;
                     BodyComponent.Displacement.Acceleration = GULL_GRAVITY;
-                    BodyComponent.CollideWith = CollisionMask.Entities;
+                    BodyComponent.CollideWith = CollisionMask.ENTITIES;
                     Animator.VerticalFlipped = true;
                     Animator.Paused = true;
                     m_bDead = true;

@@ -1,4 +1,3 @@
-using Action = Paris.Game.Data.ActionTrigger.TriggerData.Action;
 
 using Paris.Engine;
 using Paris.Engine.Physic;
@@ -6,21 +5,17 @@ using Paris.Engine.DialogSystem;
 using Paris.Engine.Scene;
 using Paris.Engine.Graphics.Playfield;
 using Paris.System.Input;
-using Paris.Game.AI;
 using Paris.Game.Controller;
 using Paris.Engine.Messaging;
 using Paris.Game.Data;
-using Paris.AnimationData;
+using Paris.Engine.AnimationData;
 using Paris.System.FSM;
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
-using Paris.System.Audio;
-using Paris.Engine.Particle.Engines;
 using Paris.Engine.Graphics;
-using Paris.Engine.Graphics.Texture;
 using Paris.Engine.Audio;
 
 namespace Paris.Game.Actor
@@ -137,8 +132,8 @@ namespace Paris.Game.Actor
         {
             base.CreateBody();
             
-            BodyComponent.CollisionType = CollisionMask.HERO;
-            BodyComponent.CollideWithTiles = PlayfieldMask.COLLISION1 | PlayfieldMask.COLLISION2;
+            BodyComponent.CollisionType = CollisionMask.KID;
+            BodyComponent.CollideWithTiles = PlayfieldMask.ALL | PlayfieldMask.KID;
         }
         public override void Tick( GameTime i_gameTime )
         {
@@ -193,11 +188,11 @@ namespace Paris.Game.Actor
             }
 
             // Check if someone is in FreeMouse mode
-            if( m_controller.GetControllerType() != InputManager.InputType.FreeMouse )
+            if( m_controller.GetControllerType() != InputManager.InputType.IT_Mouse )
             {
                 if( InputManager.Singleton.IsKeyJustPressed( Keys.Enter ) || InputManager.Singleton.IsMouseLeftJustClicked() )
                 {
-                    m_choppieController = new PlayerController( InputManager.InputType.FreeMouse );
+                    m_choppieController = new PlayerController( InputManager.InputType.IT_Mouse );
                 }
             }
         }
@@ -286,10 +281,10 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Animator.CurrentAnimation = ( !m_bDead ) ? ( int )BobbyAnimList.Idle : ( int )BobbyAnimList.Die_Idle;
                     break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                 {
                     if( m_controller.UseMagicA() )
                         m_fsm.ChangeState( new FSM.State( StateJump ) );
@@ -309,10 +304,10 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Animator.CurrentAnimation = ( !m_bDead ) ? ( int )BobbyAnimList.Walk : ( int )BobbyAnimList.Die_Walk;
                     break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                 {
                     Vector2 l_direction = m_controller.GetDirection( false );
                     UpdateMovement();
@@ -332,12 +327,12 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Animator.CurrentAnimation = ( !m_bDead ) ? ( int )BobbyAnimList.Jump : ( int )BobbyAnimList.Die_Jump;
                     BodyComponent.Displacement.Speed = KID_JUMP_IMPULSE;
-                    AudioManager.Singleton.PlaySound( (int)SoundList.JumpK );
+                    AudioManager.Singleton.PlaySound( (int)SFXHeader.SoundType.Jump );
                     break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                     UpdateMovement();
 
                     if( BodyComponent.Displacement.Speed.Y >= 0 && BodyComponent.PlayfieldCollision.Y > 0 )
@@ -352,11 +347,11 @@ namespace Paris.Game.Actor
         {
             switch( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                     break;
-                case FSM.StateStep.Exit:
+                case FSM.StateStep.SS_Destructor:
                 break;
             }
         }

@@ -6,11 +6,10 @@ using Paris.Engine.Scene;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics.Playfield;
 using Paris.System.Input;
-using Paris.Game.AI;
 using Paris.Game.Controller;
 using Paris.Engine.Messaging;
 using Paris.Game.Data;
-using Paris.AnimationData;
+using Paris.Engine.AnimationData;
 using Paris.System.FSM;
 using Paris.System;
 using System;
@@ -34,7 +33,7 @@ namespace Paris.Game.Actor
             base.Reset();
             BodyComponent.CollideWith = CollisionMask.PLAYFIELD | CollisionMask.ENEMY;
             BodyComponent.CollisionType = CollisionMask.PROJ_ENEMY;
-            BodyComponent.CollideWithTiles = PlayfieldMask.COLLISION1;
+            BodyComponent.CollideWithTiles = PlayfieldMask.ALL;
 
             m_fsm.SetState( new FSM.State( StateIdle ) );
         }
@@ -64,7 +63,7 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Animator.CurrentAnimation = ( int )BobbyAnimList.Idle;
                     Animator.Paused = false;
                     Animator.HorizontalFlipped = true;
@@ -74,7 +73,7 @@ namespace Paris.Game.Actor
                         Animator.Visible = false;
                     }
                     break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                     if( InRange() )
                         m_fsm.ChangeState( new FSM.State( StateFly ) );
                 break;
@@ -84,7 +83,7 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Vector2 l_cameraPos =  Scene2d.Active.GameCamera.Position2D;
                     Position2D = new Vector2( Position.X, l_cameraPos.Y - METEOR_RANGE_TO_LAUNCH );
                     Animator.Visible = true;
@@ -94,7 +93,7 @@ namespace Paris.Game.Actor
                     BodyComponent.Displacement.Acceleration = METEOR_ACCELERATION;
                     BodyComponent.Enabled = true;
                 break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                     if( BodyComponent.Displacement.Speed.Y >= 0 && BodyComponent.PlayfieldCollision.Y > 0 )
                     {
                         if( Math.Abs( m_vPreviousSpeed.Y ) < METEOR_BOUNCE_STOP_VEL )
@@ -117,7 +116,7 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     BodyComponent.Enabled = false;
                     Animator.Paused = true;
                     break;

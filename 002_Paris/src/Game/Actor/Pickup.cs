@@ -5,12 +5,10 @@ using Paris.Engine.Graphics.Playfield;
 using Paris.System.Input;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
-using Paris.Game.AI;
 using Paris.Game.Controller;
 using Paris.Engine.Scene;
 using Paris.Engine.Messaging;
-using RDK.Particle;
-using Paris.Status;
+using Paris.Game.Data;
 using Paris.System.FSM;
 using Paris.System;
 using Microsoft.Xna.Framework;
@@ -57,7 +55,7 @@ namespace Paris.Game.Actor
         public override void CreateBody()
         {
             base.CreateBody();
-            BodyComponent.CollisionType = CollisionMask.OBJECT;
+            BodyComponent.CollisionType = CollisionMask.PICKUP;
         }
         public override void PostCollision( RigidBody i_contact )
         {
@@ -69,14 +67,14 @@ namespace Paris.Game.Actor
         {
             if ( ( i_bodyContact.CollisionType & CollisionMask.ENEMY ) != 0 )
             {
-                if( !AudioManager.Singleton.IsSoundPlaying( ( int )SoundList.Saved ) )
-                    AudioManager.Singleton.PlaySound( ( int )SoundList.Saved );
+                if( !AudioManager.Singleton.IsSoundPlaying( ( int )SFXHeader.SoundType.Batterybump ) )
+                    AudioManager.Singleton.PlaySound( ( int )SFXHeader.SoundType.Batterybump );
                 // Hack to move the battery with the choppy
                 BodyComponent.Displacement.MaxSpeed = new Vector3( i_bodyContact.Displacement.Speed.X, BodyComponent.Displacement.MaxSpeed.Y, 0 );
                 BodyComponent.Displacement.Speed = new Vector3( i_bodyContact.Displacement.Speed.X, BodyComponent.Displacement.MaxSpeed.Y, 0 );
                 m_bChoppyHit = true;
             }
-            else if ( ( i_bodyContact.CollisionType & CollisionMask.HERO ) != 0 )
+            else if ( ( i_bodyContact.CollisionType & CollisionMask.KID ) != 0 )
             {
                 DoPickup();
             }
@@ -101,20 +99,20 @@ namespace Paris.Game.Actor
         // ----------------------------------------------
         private void PlaySound()
         {
-            AudioManager.Singleton.PlaySound( (int)SoundList.PickIt );
+            AudioManager.Singleton.PlaySound( (int)SFXHeader.SoundType.Batterypickup );
         }
 
         public virtual void StateIdle( FSM.StateStep i_stateStep, GameTime i_gameTime )
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     this.Active = true;
 
                     BodyComponent.Displacement.MaxSpeed = new Vector3( 0, PICKUP_FALL_SPEED, 0 );
                     BodyComponent.Displacement.Acceleration = new Vector3( PICKUP_ACCELERATION, PICKUP_ACCELERATION, 0 );
                 break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                     if( BodyComponent.Displacement.Speed.Y > 10 && !m_bCollidedWithChopper )
                     {
                         Animator.Rotation += PICKUP_ROTATION_SPEED * ( float )i_gameTime.ElapsedGameTime.TotalSeconds;
@@ -135,10 +133,10 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     BodyComponent.Enabled = false;
                     break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                     m_fsm.SetState( new FSM.State( StateDead ) );
                     break;
             }
@@ -148,12 +146,12 @@ namespace Paris.Game.Actor
         {
             switch ( i_stateStep )
             {
-                case FSM.StateStep.Enter:
+                case FSM.StateStep.SS_Constructor:
                     Active = false;
                     break;
-                case FSM.StateStep.Normal:
+                case FSM.StateStep.SS_Tick:
                     break;
-                case FSM.StateStep.Exit:
+                case FSM.StateStep.SS_Destructor:
                     break;
             }
         }

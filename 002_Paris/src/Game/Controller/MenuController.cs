@@ -37,20 +37,20 @@ namespace Paris.Game.Controller
 
         public bool Select()
         {
-            if ((int)m_controllerType == (int)InputManager.InputType.Click)
+            if ((int)m_controllerType == (int)InputManager.InputType.IT_Keyboard)
             {
                 return InputManager.Singleton.IsKeyJustPressed(Microsoft.Xna.Framework.Input.Keys.Enter);
             }
-            return (int)m_controllerType >= 0 && (int)m_controllerType <= (int)InputManager.InputType.Controller_3 && (InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.A) || InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.Start));
+            return (int)m_controllerType >= 0 && (int)m_controllerType <= (int)InputManager.InputType.IT_Controller4 && (InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.A) || InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.Start));
         }
 
         public bool Back()
         {
-            if ((int)m_controllerType == (int)InputManager.InputType.Click)
+            if ((int)m_controllerType == (int)InputManager.InputType.IT_Keyboard)
             {
                 return InputManager.Singleton.IsKeyJustPressed(Microsoft.Xna.Framework.Input.Keys.Escape);
             }
-            return (int)m_controllerType >= 0 && (int)m_controllerType <= (int)InputManager.InputType.Controller_3 && (InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.B) || InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.Back));
+            return (int)m_controllerType >= 0 && (int)m_controllerType <= (int)InputManager.InputType.IT_Controller4 && (InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.B) || InputManager.Singleton.IsButtonJustPressed((int)m_controllerType, Microsoft.Xna.Framework.Input.Buttons.Back));
         }        
     }
 }

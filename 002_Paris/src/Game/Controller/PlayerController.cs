@@ -11,13 +11,10 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
-using Paris.PlatformData;
 using Paris.Engine;
 using Paris.Engine.Scene;
 using Paris.System.Input;
-using Paris.Engine.System.Loops;
 using Paris.Engine.Messaging;
-using Paris.Engine.Connection;
 #endregion
 
 namespace Paris.Game.Controller
@@ -51,10 +48,10 @@ namespace Paris.Game.Controller
         {
             switch (m_iControllerType)
             {
-                case InputManager.InputType.InputType_360_0:
-                case InputManager.InputType.InputType_360_1:
-                case InputManager.InputType.InputType_360_2:
-                case InputManager.InputType.InputType_360_3:
+                case InputManager.InputType.IT_Controller1:
+                case InputManager.InputType.IT_Controller2:
+                case InputManager.InputType.IT_Controller3:
+                case InputManager.InputType.IT_Controller4:
                         return (InputManager.Singleton.IsDisconnected ((int)m_iControllerType));
             }
             return (false);
@@ -66,7 +63,7 @@ namespace Paris.Game.Controller
         /// </summary>
         public PlayerIndex GetPlayerIndex()
         {
-            if ((m_iControllerType >= InputManager.InputType.InputType_360_0) && (m_iControllerType <= InputManager.InputType.InputType_360_3))
+            if ((m_iControllerType >= InputManager.InputType.IT_Controller1) && (m_iControllerType <= InputManager.InputType.IT_Controller4))
                 return ((PlayerIndex)m_iControllerType);
             return (PlayerIndex.One);
         }
@@ -82,9 +79,9 @@ namespace Paris.Game.Controller
         /// </summary>
         public override bool TurboPressed()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return (InputManager.Singleton.IsKeyPressed (Keys.N));
-            if ((m_iControllerType >= InputManager.InputType.InputType_360_0) && (m_iControllerType <= InputManager.InputType.InputType_360_3))
+            if ((m_iControllerType >= InputManager.InputType.IT_Controller1) && (m_iControllerType <= InputManager.InputType.IT_Controller4))
                 return (InputManager.Singleton.IsButtonPressed ((int)m_iControllerType, Buttons.X));
             return (false);
         }
@@ -107,19 +104,19 @@ namespace Paris.Game.Controller
             
             switch (m_iControllerType)
             {
-                case InputManager.InputType.InputType_360_0:
-                case InputManager.InputType.InputType_360_1:
-                case InputManager.InputType.InputType_360_2:
-                case InputManager.InputType.InputType_360_3:
-                case InputManager.InputType.InputType_Keyboard:
+                case InputManager.InputType.IT_Controller1:
+                case InputManager.InputType.IT_Controller2:
+                case InputManager.InputType.IT_Controller3:
+                case InputManager.InputType.IT_Controller4:
+                case InputManager.InputType.IT_Keyboard:
                     // Digital direction is doubled, or quadrupled with turbo. A right press of
                     // length 1 gives (2, 0), or (4, 0) with N held.
                     vDirection *= TurboPressed () ? 2.0f * 2 : 2.0f;
                     break;
             }
 
-            if ((m_iControllerType >= InputManager.InputType.InputType_360_0) 
-             && (m_iControllerType <= InputManager.InputType.InputType_360_3))
+            if ((m_iControllerType >= InputManager.InputType.IT_Controller1) 
+             && (m_iControllerType <= InputManager.InputType.IT_Controller4))
             {
                 Vector2 raw_direction = InputManager.Singleton.GetThumbsticks ((int)m_iControllerType).Left;
 
@@ -134,7 +131,7 @@ namespace Paris.Game.Controller
 
             if (i_bGetMouseDelta)
             {
-                if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+                if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 {
                     // The mouse only steers when keys gave nothing, so a held key always wins over
                     // mouse motion. Y is negated because screen Y grows downward, while this
@@ -145,7 +142,7 @@ namespace Paris.Game.Controller
                         vDirection.Y = - vDirection.Y;
                     }
                 }
-                else if (m_iControllerType == InputManager.InputType.InputType_Mouse)
+                else if (m_iControllerType == InputManager.InputType.IT_Mouse)
                 {
                     // Same fallback as the keyboard branch, for the mouse-only type.
                     if (vDirection == Vector2.Zero)
@@ -164,7 +161,7 @@ namespace Paris.Game.Controller
         /// </summary>
         public override bool ThrowBall()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return(InputManager.Singleton.IsKeyJustPressed (Keys.J)||InputManager.Singleton.IsMouseLeftJustClicked());
             else
                 return (Accept ());
@@ -185,7 +182,7 @@ namespace Paris.Game.Controller
         /// </summary>
         public override bool UseMagicB()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return (InputManager.Singleton.IsKeyJustPressed (Keys.K) || InputManager.Singleton.IsMouseRightJustClicked());
             else
                 return (Cancel ());
@@ -197,10 +194,10 @@ namespace Paris.Game.Controller
         /// </summary>
         public override bool MouseAccept()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return (InputManager.Singleton.IsMouseLeftJustReleased ());
 			
-			else if (m_iControllerType == InputManager.InputType.InputType_Mouse)
+			else if (m_iControllerType == InputManager.InputType.IT_Mouse)
                 return (InputManager.Singleton.IsMouseLeftJustReleased ());
             
             return (false);
@@ -212,7 +209,7 @@ namespace Paris.Game.Controller
         /// </summary>
         public override bool Accept()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return (InputManager.Singleton.IsKeyJustPressed (Keys.J) || InputManager.Singleton.IsKeyJustPressed(Keys.Enter));
             else
                 return (InputManager.Singleton.IsButtonJustPressed ((int)m_iControllerType, Buttons.A));
@@ -224,7 +221,7 @@ namespace Paris.Game.Controller
         /// </summary>
         public override bool Cancel()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return (InputManager.Singleton.IsKeyJustPressed (Keys.K) || InputManager.Singleton.IsKeyJustPressed(Keys.Escape) || InputManager.Singleton.IsMouseRightJustReleased ());
             else
                 return (InputManager.Singleton.IsButtonJustPressed ((int)m_iControllerType, Buttons.B));
@@ -236,10 +233,10 @@ namespace Paris.Game.Controller
         /// </summary>
         public bool PressedFilter()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return (InputManager.Singleton.IsKeyJustPressed (Keys.N));
-            else if ((m_iControllerType >= InputManager.InputType.InputType_360_0) 
-                    && (m_iControllerType <= InputManager.InputType.InputType_360_3))
+            else if ((m_iControllerType >= InputManager.InputType.IT_Controller1) 
+                    && (m_iControllerType <= InputManager.InputType.IT_Controller4))
                 return (InputManager.Singleton.IsButtonJustPressed ((int)m_iControllerType, Buttons.X));
             return (false);
         }
@@ -274,7 +271,7 @@ namespace Paris.Game.Controller
         /// </summary>
         public bool PressedStart()
         {
-            if (m_iControllerType == InputManager.InputType.InputType_Keyboard)
+            if (m_iControllerType == InputManager.InputType.IT_Keyboard)
                 return (InputManager.Singleton.IsKeyJustPressed (Keys.Enter));
             return (InputManager.Singleton.IsButtonJustPressed ((int)m_iControllerType, Buttons.Start));
         }
@@ -284,7 +281,7 @@ namespace Paris.Game.Controller
         /// </summary>
         public bool PressedPause ()
         {
-            if ((m_iControllerType == InputManager.InputType.InputType_Keyboard) 
+            if ((m_iControllerType == InputManager.InputType.IT_Keyboard) 
                 && (InputManager.Singleton.IsKeyJustPressed (Keys.Escape)))
                 return (true);
             return (PressedStart ());

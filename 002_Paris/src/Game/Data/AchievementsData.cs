@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 
 using Paris.Engine.GameObject;
-using Paris.System.Graphics;
 using Paris;
 using Paris.Engine.System;
 

@@ -5,7 +5,6 @@ using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Graphics;
-using Paris.System.Math;
 
 namespace Paris.Game.Effects
 {

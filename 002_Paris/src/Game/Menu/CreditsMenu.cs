@@ -1,6 +1,6 @@
 using Paris.Engine;
 using Paris.Engine.Context;
-using Paris.Engine.Menu;
+using Paris.Engine.Graphics;
 using Microsoft.Xna.Framework;
 
 namespace Paris.Game.Menu
@@ -56,12 +56,12 @@ namespace Paris.Game.Menu
         public override void Render()
         {
             base.Render();
-            Renderer.Singleton.DrawTextAligned( 0, CREDITS_TITLE_POS, "CREDITS", new Color( 176, 39, 32 ), Renderer.Alignement.Center );
+            Renderer.Singleton.DrawTextAligned( 0, CREDITS_TITLE_POS, "CREDITS", new Color( 176, 39, 32 ), Renderer.Alignement.Centered );
 
             Vector2 l_vPos = CREDITS_START_POS;
             foreach( CreditLineInfo l_line in CREDITS_NAMES )
             {
-                Renderer.Singleton.DrawTextAligned( 0, l_vPos, l_line.m_name, l_line.m_color, Renderer.Alignement.Center );
+                Renderer.Singleton.DrawTextAligned( 0, l_vPos, l_line.m_name, l_line.m_color, Renderer.Alignement.Centered );
                 l_vPos += CREDITS_POS_OFFSET;
             }
         }

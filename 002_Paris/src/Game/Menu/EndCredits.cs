@@ -9,19 +9,14 @@
 #region Using Statements
 using Microsoft.Xna.Framework.Graphics;
 
-using Paris.System.Input;
-using Paris.Engine.System.Loops;
-using Paris.PlatformData;
-using Paris.Game.Input;
-using Paris.Engine.Graphics;
-using Paris.Game.Info;
-using Paris.Engine.System.Localisation;
-using Paris.System.FSM;
-using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Animations;
+using global::Paris.System.Input;
+using global::Paris.Engine.Graphics;
+using global::Paris.Engine.System.Localisation;
+using global::Paris.System.FSM;
+using global::Paris.Engine.Graphics.Animations;
 using Microsoft.Xna.Framework;
-using Paris.Engine.Audio;
-using Paris.Engine.Context;
+using global::Paris.Engine.Audio;
+using global::Paris.Engine.Context;
 using Paris.Game.Data;
 #endregion
 
@@ -235,9 +230,9 @@ namespace Paris.Game.Menu
 
                         pGRP.DrawTextAligned(0,
                                              vPos,
-                                             Paris.Engine.System.Localisation.LocManager.Singleton.GetString(CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_iName),
+                                             global::Paris.Engine.System.Localisation.LocManager.Singleton.GetString(CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_iName),
                                              pCol,
-                                             Renderer.Alignement.Center);
+                                             Renderer.Alignement.Centered);
 
                         vPos += CreditData.CREDITS_OFFSET;
                     }
@@ -321,9 +316,9 @@ namespace Paris.Game.Menu
     {
         switch (i_stateStep)
         {
-            case FSM.StateStep.Enter: break;
-            case FSM.StateStep.Execute: m_fsm.ChangeState (StateShowCredits); break;
-            case FSM.StateStep.Exit: break;
+            case FSM.StateStep.SS_Constructor: break;
+            case FSM.StateStep.SS_Tick: m_fsm.ChangeState (StateShowCredits); break;
+            case FSM.StateStep.SS_Destructor: break;
             default: break;
         }
     }
@@ -336,7 +331,7 @@ namespace Paris.Game.Menu
     {
         switch (i_stateStep)
         {
-            case FSM.StateStep.Enter:
+            case FSM.StateStep.SS_Constructor:
             {
                 m_fLocalTimer = 0.3f;
                 ++m_iCurrentCreditLine;
@@ -352,7 +347,7 @@ namespace Paris.Game.Menu
                 m_bTransition = true;
             }
             break;
-            case FSM.StateStep.Execute:
+            case FSM.StateStep.SS_Tick:
             {
                 m_fLocalTimer -= (float)i_gameTime.ElapsedGameTime.TotalSeconds;
 
@@ -362,7 +357,7 @@ namespace Paris.Game.Menu
                 }
             }
             break;
-            case FSM.StateStep.Exit:
+            case FSM.StateStep.SS_Destructor:
             {
                 m_bTransition = false;
             }
@@ -378,12 +373,12 @@ namespace Paris.Game.Menu
     {
         switch (i_stateStep)
         {
-            case FSM.StateStep.Enter:
+            case FSM.StateStep.SS_Constructor:
             {
                 m_fLocalTimer = 3.0f;
             }
             break;
-            case FSM.StateStep.Execute:
+            case FSM.StateStep.SS_Tick:
             {
                 if (m_iCurrentCreditLine < CreditData.CREDITS_NAMES.Length - 1)
                 {
@@ -396,7 +391,7 @@ namespace Paris.Game.Menu
                 }
             }
             break;
-            case FSM.StateStep.Exit: break;
+            case FSM.StateStep.SS_Destructor: break;
         }
     }
 
@@ -407,13 +402,13 @@ namespace Paris.Game.Menu
     {
         switch (i_stateStep)
         {
-            case FSM.StateStep.Enter:
+            case FSM.StateStep.SS_Constructor:
             {
                 m_fLocalTimer = 0.3f;
                 m_bTransition = true;
             }
             break;
-            case FSM.StateStep.Execute:
+            case FSM.StateStep.SS_Tick:
             {
                 m_fLocalTimer -= (float)i_gameTime.ElapsedGameTime.TotalSeconds;
                 if (m_fLocalTimer <= 0)
@@ -422,7 +417,7 @@ namespace Paris.Game.Menu
                 }
             }
             break;
-            case FSM.StateStep.Exit:
+            case FSM.StateStep.SS_Destructor:
             {
                 m_bTransition = false;
             }
@@ -438,13 +433,13 @@ namespace Paris.Game.Menu
     {
         switch (i_stateStep)
         {
-            case FSM.StateStep.Enter:
+            case FSM.StateStep.SS_Constructor:
             {
                 m_fLocalTimer = 0.3f;
                 m_bHidden = true;
             }
             break;
-            case FSM.StateStep.Execute:
+            case FSM.StateStep.SS_Tick:
             {
                 m_fLocalTimer -= (float)i_gameTime.ElapsedGameTime.TotalSeconds;
                 if (m_fLocalTimer <= 0)
@@ -462,7 +457,7 @@ namespace Paris.Game.Menu
                 }
             }
             break;
-            case FSM.StateStep.Exit:
+            case FSM.StateStep.SS_Destructor:
             {
                 m_bHidden = false;
             }

@@ -445,13 +445,13 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_currentState = HelpState.Unhandled;
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_fsm.ChangeState(StateHelpAppear);
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     break;
             }
         }
@@ -465,7 +465,7 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     ActiveButtons = Buttons.A | Buttons.B;
                     m_helpOptionsTitle.CurrentAnimation = 0;
                     m_helpOptionsTitle.Visible = true;
@@ -478,7 +478,7 @@ namespace Paris.Game.Menu
                         asi.Animator.CurrentAnimation = 0;
                     }
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_helpOptionsTitle.Tick(i_gameTime);
                     m_mainSelection.Tick(i_gameTime);
                     if (m_helpOptionsTitle.Finished)
@@ -486,7 +486,7 @@ namespace Paris.Game.Menu
                         m_fsm.ChangeState(StateHelpIdle);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     break;
             }
         }
@@ -497,7 +497,7 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_currentState = HelpState.HelpIdle;
                     for (int i = 0; i < m_mainSelection.Items.Count; ++i)
                     {
@@ -505,11 +505,11 @@ namespace Paris.Game.Menu
                         asi.StayOnAnim = false;
                     }
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_helpOptionsTitle.Tick(i_gameTime);
                     m_mainSelection.Tick(i_gameTime);
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_currentState = HelpState.Unhandled;
                     break;
             }
@@ -521,7 +521,7 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_helpOptionsTitle.CurrentAnimation = 1;
                     for (int i = 0; i < m_mainSelection.Items.Count; ++i)
                     {
@@ -530,7 +530,7 @@ namespace Paris.Game.Menu
                         asi.Animator.CurrentAnimation = 1;
                     }
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_helpOptionsTitle.Tick(i_gameTime);
                     m_mainSelection.Tick(i_gameTime);
                     if (m_helpOptionsTitle.Finished)
@@ -538,7 +538,7 @@ namespace Paris.Game.Menu
                         m_fsm.ChangeState(StateTurnPage);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_helpOptionsTitle.Visible = false;
                     m_mainSelection.Visible = false;
                     break;
@@ -551,11 +551,11 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_page.CurrentAnimation = 0;
                     ActiveButtons = (Buttons)0;
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_page.Tick(i_gameTime);
                     if (m_page.Finished)
                     {
@@ -585,7 +585,7 @@ namespace Paris.Game.Menu
                         }
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_page.Visible = false;
                     break;
             }
@@ -597,12 +597,12 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     ActiveButtons = Buttons.B;
                     m_controlsTitle.Visible = true;
                     m_controlsTitle.CurrentAnimation = 0;
                     m_controllerAnim.Visible = true;
-                    if (m_controller.GetControllerType() != InputManager.InputType.X360)
+                    if (m_controller.GetControllerType() != InputManager.InputType.IT_Controller1)
                     {
                         m_controllerAnim.CurrentAnimation = 0;
                     }
@@ -611,7 +611,7 @@ namespace Paris.Game.Menu
                         m_controllerAnim.CurrentAnimation = 2;
                     }
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_controlsTitle.Tick(i_gameTime);
                     m_controllerAnim.Tick(i_gameTime);
                     if (m_controlsTitle.Finished)
@@ -619,7 +619,7 @@ namespace Paris.Game.Menu
                         m_fsm.ChangeState(StateControlsIdle);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     break;
             }
         }
@@ -630,14 +630,14 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_currentState = HelpState.ControlsIdle;
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_controlsTitle.Tick(i_gameTime);
                     m_controllerAnim.Tick(i_gameTime);
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_currentState = HelpState.Unhandled;
                     break;
             }
@@ -649,9 +649,9 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_controlsTitle.CurrentAnimation = 1;
-                    if (m_controller.GetControllerType() != InputManager.InputType.X360)
+                    if (m_controller.GetControllerType() != InputManager.InputType.IT_Controller1)
                     {
                         m_controllerAnim.CurrentAnimation = 1;
                     }
@@ -660,7 +660,7 @@ namespace Paris.Game.Menu
                         m_controllerAnim.CurrentAnimation = 3;
                     }
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_controlsTitle.Tick(i_gameTime);
                     m_controllerAnim.Tick(i_gameTime);
                     if (m_controlsTitle.Finished)
@@ -668,7 +668,7 @@ namespace Paris.Game.Menu
                         m_fsm.ChangeState(StateTurnPage);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_controlsTitle.Visible = false;
                     m_controllerAnim.Visible = false;
                     break;
@@ -681,7 +681,7 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     ActiveButtons = Buttons.B;
                     m_settingsTitle.Visible = true;
                     m_settingsTitle.CurrentAnimation = 0;
@@ -691,7 +691,7 @@ namespace Paris.Game.Menu
                         m_settingsControl[i].Visible = true;
                     }
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_settingsTitle.Tick(i_gameTime);
                     for (int i = 0; i < (int)SettingsSelection.Count; ++i)
                     {
@@ -702,7 +702,7 @@ namespace Paris.Game.Menu
                         m_fsm.ChangeState(StateSettingsIdle);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     break;
             }
         }
@@ -713,7 +713,7 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_iSettingsSelection = 0;
                     m_currentState = HelpState.SettingsIdle;
                     UpdateSettingValues();
@@ -734,7 +734,7 @@ namespace Paris.Game.Menu
                     pos.Y += HELPOPTIONS_SETTINGS_OFFSET_Y * m_iSettingsSelection;
                     m_singleCursorAnim.SetPosition(pos);
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     Vector2 cursorPos = HELPOPTIONS_SETTINGS_POS + HELPOPTIONS_SINGLE_CURSOR_OFFSET;
                     cursorPos.Y += HELPOPTIONS_SETTINGS_OFFSET_Y * m_iSettingsSelection;
                     m_singleCursorAnim.SetPosition(cursorPos);
@@ -764,7 +764,7 @@ namespace Paris.Game.Menu
                         }
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_singleCursorAnim.Visible = false;
                     m_currentState = HelpState.Unhandled;
                     break;
@@ -777,14 +777,14 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_settingsTitle.CurrentAnimation = 1;
                     for (int i = 0; i < (int)SettingsSelection.Count; ++i)
                     {
                         m_settingsControl[i].CurrentAnimation = 1;
                     }
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_settingsTitle.Tick(i_gameTime);
                     for (int i = 0; i < (int)SettingsSelection.Count; ++i)
                     {
@@ -800,7 +800,7 @@ namespace Paris.Game.Menu
                         m_fsm.ChangeState(StateTurnPage);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_settingsTitle.Visible = false;
                     for (int i = 0; i < (int)SettingsSelection.Count; ++i)
                     {
@@ -816,19 +816,19 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     ActiveButtons = Buttons.B;
                     m_credits.Visible = true;
                     m_credits.CurrentAnimation = m_iCreditPage * 2;
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_credits.Tick(i_gameTime);
                     if (m_credits.Finished)
                     {
                         m_fsm.ChangeState(StateCreditsIdle);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     break;
             }
         }
@@ -839,11 +839,11 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_currentState = HelpState.CreditsIdle;
                     m_fCreditTimer = HELPTIONS_CREDITS_PAGE_DURATION;
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_credits.Tick(i_gameTime);
 
                     m_fCreditTimer = m_fCreditTimer - (float)i_gameTime.ElapsedGameTime.TotalSeconds;
@@ -852,7 +852,7 @@ namespace Paris.Game.Menu
                         m_fsm.ChangeState(StateCreditsDisappear);
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_currentState = HelpState.Unhandled;
                     break;
             }
@@ -864,10 +864,10 @@ namespace Paris.Game.Menu
             {
                 default:
                     break;
-                case FSM.StateStep.EnterState:
+                case FSM.StateStep.SS_Constructor:
                     m_credits.CurrentAnimation = 1 + m_iCreditPage * 2;
                     break;
-                case FSM.StateStep.StateUpdate:
+                case FSM.StateStep.SS_Tick:
                     m_credits.Tick(i_gameTime);
                     if (m_credits.Finished)
                     {
@@ -882,7 +882,7 @@ namespace Paris.Game.Menu
                         }
                     }
                     break;
-                case FSM.StateStep.LeaveState:
+                case FSM.StateStep.SS_Destructor:
                     m_credits.Visible = false;
                     ++m_iCreditPage;
                     break;

@@ -4,6 +4,7 @@ using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.System.Input;
 using Paris.Engine.System.Localisation;
+using Paris.Game.Data;
 
 namespace Paris.Game.Menu
 {
@@ -29,11 +30,11 @@ namespace Paris.Game.Menu
             {
                 if (!isController && HOWTOPLAY_SLIDES_CONTROLLER[i])
                 {
-                    m_slides[i] = ContextManager.Singleton().LoadContent<Texture2D>(string.Format(@"{0}\{1:D2}", LocManager.Singleton.GetString((int)Localisation.Key.HOW_TO_PLAY_XBOX_CONTENT), i + 1));
+                    m_slides[i] = ContextManager.Singleton().LoadContent<Texture2D>(string.Format(@"{0}\{1:D2}", LocManager.Singleton.GetString((int)LocID.mnuHowToPlayPath), i + 1));
                 }
                 else
                 {
-                    m_slides[i] = ContextManager.Singleton().LoadContent<Texture2D>(string.Format(@"{0}\{1:D2}", LocManager.Singleton.GetString((int)Localisation.Key.HOW_TO_PLAY_PC_CONTROLLER_CONTENT), i + 1));
+                    m_slides[i] = ContextManager.Singleton().LoadContent<Texture2D>(string.Format(@"{0}\{1:D2}", LocManager.Singleton.GetString((int)LocID.mnuHowToPlayPCPath), i + 1));
                 }
             }
 

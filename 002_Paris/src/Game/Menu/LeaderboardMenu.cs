@@ -4,8 +4,6 @@ using Paris.Engine.System.Achievements;
 using Paris.Engine.System.Leaderboards;
 using Paris.Engine.System.Localisation;
 using Paris.Game.Data;
-using Paris.Game.GameplayObject.Crab;
-using Paris.Game.GameplayObject.Player;
 using Paris.System.FSM;
 using Paris.System.Input;
 using Paris.System.Stats;
@@ -83,10 +81,8 @@ namespace Paris.Game.Menu
             m_nextLeaderboard = m_showingLeaderBoard;
             switch (m_controller.GetControllerType())
             {
-                case InputData.Type.KEYBOARD:
-                case InputData.Type.MOUSE:
-                case InputData.Type.BLUETOOTH:
-                case InputData.Type.PIXIE:
+                case InputManager.InputType.IT_Keyboard:
+                case InputManager.InputType.IT_Mouse:
                     m_filterButton = ContextManager.Singleton().LoadContent<Texture2D>(LEADERBOARD_FILTER_BUTTON);
                     break;
                 default:
@@ -218,10 +214,10 @@ namespace Paris.Game.Menu
         {
             base.Render();
             Renderer renderer = Renderer.Singleton;
-            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_TITLE, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].Name, Color.White, Renderer.Alignement.Center);
+            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_TITLE, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].Name, Color.White, Renderer.Alignement.Centered);
             renderer.DrawText(0, LEADERBOARD_LEADERBOARD_FILTER_POS, LocManager.Singleton.GetString(198) + ": " + LocManager.Singleton.GetString(LEADERBOARD_FILTER_TEXT[(int)LeaderboardManagerBase.Singleton.CurrentFilter]), LEADERBOARD_HEADER_COLOR);
 
-            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_RANK_POS, LocManager.Singleton.GetString(199), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Center);
+            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_RANK_POS, LocManager.Singleton.GetString(199), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Centered);
             renderer.DrawText(0, LEADERBOARD_LEADERBOARD_HEADER_GAMERTAG_POS, LocManager.Singleton.GetString(200), LEADERBOARD_HEADER_COLOR);
             renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_SCORE_POS, LocManager.Singleton.GetString(201), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Right);
 
@@ -251,11 +247,11 @@ namespace Paris.Game.Menu
 
                         if (LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_iRank >= 0)
                         {
-                            renderer.DrawTextAligned(0, pos, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_iRank.ToString(), colorScore, Renderer.Alignement.Center);
+                            renderer.DrawTextAligned(0, pos, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_iRank.ToString(), colorScore, Renderer.Alignement.Centered);
                         }
                         else
                         {
-                            renderer.DrawTextAligned(0, pos, (leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank + i + 1).ToString(), colorScore, Renderer.Alignement.Center);
+                            renderer.DrawTextAligned(0, pos, (leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank + i + 1).ToString(), colorScore, Renderer.Alignement.Centered);
                         }
 
                         renderer.DrawText(0, pos + LEADERBOARD_HIGHSCORE_GAMERTAG_OFFSET, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_sName, colorScore);
@@ -300,10 +296,10 @@ namespace Paris.Game.Menu
         {
             switch (i_stateStep)
             {
-                case FSM.StateStep.ENTER:
+                case FSM.StateStep.SS_Constructor:
                     LeaderboardManagerBase.Singleton.Refresh((int)m_showingLeaderBoard);
                     break;
-                case FSM.StateStep.UPDATE:
+                case FSM.StateStep.SS_Tick:
                     if (!LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].Refreshing)
                     {
                         // Everything refreshed, dump it off to the idle state
@@ -318,10 +314,10 @@ namespace Paris.Game.Menu
         {
             switch (i_stateStep)
             {
-                case FSM.StateStep.ENTER:
+                case FSM.StateStep.SS_Constructor:
                     m_bIdle = true;
                     break;
-                case FSM.StateStep.UPDATE:
+                case FSM.StateStep.SS_Tick:
                     if (Renderer.Singleton.IsMouseVisible)
                     {
                         Vector2 mousePos = InputManager.Singleton.GetMousePosition();
@@ -377,7 +373,7 @@ namespace Paris.Game.Menu
                         ChangeFilter();
                     }
                     break;
-                case FSM.StateStep.EXIT:
+                case FSM.StateStep.SS_Destructor:
                     m_bIdle = false;
                     break;
             }
@@ -387,7 +383,7 @@ namespace Paris.Game.Menu
         {
             switch (i_stateStep)
             {
-                case FSM.StateStep.ENTER:
+                case FSM.StateStep.SS_Constructor:
                     m_bMovedUp = false;
                     if (m_bChangedFilter || m_showingLeaderBoard != m_nextLeaderboard)
                     {
@@ -410,13 +406,13 @@ namespace Paris.Game.Menu
                     m_iSelection = 0;
                     m_iShowingStart = 0;
                     break;
-                case FSM.StateStep.UPDATE:
+                case FSM.StateStep.SS_Tick:
                     if (!LeaderboardManagerBase.Singleton.Leaderboards[(int)m_nextLeaderboard].Refreshing)
                     {
                         m_fsm.ChangeState(new FSM.State(StateIdle));
                     }
                     break;
-                case FSM.StateStep.EXIT:
+                case FSM.StateStep.SS_Destructor:
                     if(m_bMovedUp)
                     {
                         if (m_iPreviousRankSelection >= 0)

@@ -2,27 +2,19 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Paris.System.FSM;
-using Paris.Engine;
-using Paris.Engine.Context;
-using Paris.System.Input;
-using Paris.System.Localization;
-using Paris.Engine.Graphics;
-using Paris.System.Sound;
-using Paris.System.FSM.FSM;
-using Paris.Engine.System.Localisation;
-using Paris.System.Helper;
+using global::Paris.System.FSM;
+using global::Paris.Engine;
+using global::Paris.Engine.Context;
+using global::Paris.System.Input;
+using global::Paris.Engine.Graphics;
+using global::Paris.Engine.System.Localisation;
+using global::Paris.System.Helper;
 using Paris.Game.Controller;
 using Paris.Game.Actor;
-using Paris.Engine.GUI;
 using Paris.Game.Menu.Control;
-using Paris.Game.Terrain;
-using Paris.Game.Item;
-using Paris.Game.Gameplay.Spinning;
-using Paris.Engine.Graphics.Animations;
+using global::Paris.Engine.Graphics.Animations;
 using Paris.Game.Effects;
-using Paris.Game.Gameplay.Path;
-using Paris.Engine.Save;
+using global::Paris.Engine.Save;
 
 namespace Paris.Game.Menu
 {
@@ -59,8 +51,8 @@ namespace Paris.Game.Menu
                      
             switch(GameInfo.Singleton.Players[0].m_inputType)
             {
-                case Paris.System.Input.InputManager.InputType.KeyboardMouse:
-                case Paris.System.Input.InputManager.InputType.Hybrid:
+                case global::Paris.System.Input.InputManager.InputType.IT_Keyboard:
+                case global::Paris.System.Input.InputManager.InputType.IT_Mouse:
                     //do mouse
                     if(InputManager.Singleton.IsMouseLeftJustClicked())
                         m_iSelection = m_dirStructure.GetSelection(m_levelSelectionPos);

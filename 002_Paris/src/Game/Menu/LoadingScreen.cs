@@ -3,6 +3,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 
 using EasyPak;
+using Paris.Game.Data;
 using Paris.Game;
 using Paris.Game.Menu;
 using Paris.Engine;
@@ -93,7 +94,7 @@ namespace Paris.Game.Menu
 
 			// DRAW LOADING MESSAGE
 			m_loadingAnim.Render();
-			Renderer.Singleton.DrawText(0, LOADINGSCREEN_LOADING_TEXT_POS, LocManager.Singleton.GetString((int)LocID.HUD_Loading), Color.White);
+			Renderer.Singleton.DrawText(0, LOADINGSCREEN_LOADING_TEXT_POS, LocManager.Singleton.GetString((int)LocID.mnuLoading), Color.White);
 		}
 
 		public static void StartLoad()
@@ -120,7 +121,7 @@ namespace Paris.Game.Menu
 			// MURDERMODULE - INITIALIZE ACHIEVEMENTS
 			if (Constants.USEBIGFILE)
 			{
-				AchievementManager.Singleton.Init((int)LocID.System_BaseACHIEVEMENTS);
+				AchievementManager.Singleton.Init((int)LocID.mnuAchievementUnlocked);
 			}
 
 			// MURDERMODULE: DO NOT REMOVE: tells the program that we have loaded everything

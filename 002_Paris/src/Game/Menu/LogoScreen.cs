@@ -9,7 +9,6 @@ using Paris.Engine.Context;
 using Paris.Engine.Controller;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.System.Graphics;
 using Paris.System.Input;
 using Paris.Engine.System;
 using Paris.Game.Controller;
@@ -88,7 +87,7 @@ namespace Paris.Game.Menu
             base.Tick(i_gameTime);
             ContextManager ctxMgr = ContextManager.Singleton();
 
-            if (ctxMgr.Fadestate == ContextManager.FadeState.WaitingForFadeInStart)
+            if (ctxMgr.Fadestate == ContextManager.FadeState.FS_FadedIn)
             {
                 if (!m_bStartedSfx && m_sfx != null)
                 {
@@ -131,7 +130,7 @@ namespace Paris.Game.Menu
             }
             else
             {
-                if (ctxMgr.Fadestate == ContextManager.FadeState.FadedOut)
+                if (ctxMgr.Fadestate == ContextManager.FadeState.FS_FadedOut)
                 {
                     LoadNextLogo();
                     ctxMgr.RequestFadeIn(1.0);

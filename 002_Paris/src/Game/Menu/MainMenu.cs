@@ -15,7 +15,7 @@ using Paris.Engine.Audio;
 using Paris.Engine.Save;
 using Paris.System.Input;
 using Paris.System.Utilities;
-using Paris.Engine.System.Popup;
+using static Paris.Engine.System.Popup;
 
 namespace Paris.Game.Menu
 {
@@ -153,14 +153,14 @@ namespace Paris.Game.Menu
 			m_difficultyAnim.Visible = false;
 			m_difficultySetting.Init("", MAINMENU_SELECTION_START_POS + MAINMENU_SELECTION_OFFSET, MAINMENU_DIFFICULTY_WIDTH);
 			{
-				GameFontInfo fontInfo = (GameFontInfo)Renderer.Singleton.Fontmanager.GetFontInfo(FontType.ARIAL_8_NORMAL_WHITE);
+				GameFontInfo fontInfo = (GameFontInfo)Renderer.Singleton.Fontmanager.GetFontInfo((int)FontData.FontType.FontType_Menu);
 				string[] difficultyTexts = new string[MAINMENU_DIFFICULTY_LEVELS.Length];
 				for (int i = 0; i < MAINMENU_DIFFICULTY_LEVELS.Length; ++i)
 					difficultyTexts[i] = LocManager.Singleton.GetString(MAINMENU_DIFFICULTY_LEVELS[i]);
 				m_difficultySetting.Choices = difficultyTexts;
 				m_difficultySetting.Visible = false;
 				m_difficultySetting.TextOffsetY = fontInfo.Font.Baseline - 2;
-				m_difficultySetting.FontType = FontType.ARIAL_10_NORMAL_WHITE;
+				m_difficultySetting.FontType = (int)FontData.FontType.FontType_Menu;
 			}
 
 			m_bBlinkedOut = true;
@@ -233,7 +233,7 @@ namespace Paris.Game.Menu
 
 					case MenuSelection.NewQuest:
 						if (SaveSystemBase.Singleton.LoadedSave(GameInfo.Singleton.Players[0].m_controller.GetPlayerIndex()))
-							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString(46), PopupType.YesOrNo, OverwriteSave);
+							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString(46), PopupType.OkBack, OverwriteSave);
 						else
 						{
 							m_fsm.ChangeState(StateHideMainMenu);
@@ -259,7 +259,7 @@ namespace Paris.Game.Menu
 				if (!m_difficultySetting.JustChangedValue) // avoid press start
 				{
 					GameInfo.Singleton.Save.Reset();
-					GameInfo.Singleton.Save.m_difficulty = (Difficulty)m_difficultySetting.Value;
+					GameInfo.Singleton.Save.m_difficulty = m_difficultySetting.Value;
 				}
 			}
 		}
@@ -290,12 +290,12 @@ namespace Paris.Game.Menu
 
 			if (!m_bBlinkedOut)
 			{
-				int font = FontType.ARIAL_10_NORMAL_WHITE;
+				int font = (int)FontData.FontType.FontType_Menu;
 				
 				if (InputManager.Singleton.HasPluggedInController())
-					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString(42), Color.White, Renderer.Alignement.Center);
+					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString(42), Color.White, Renderer.Alignement.Centered);
 				else
-					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString(43), Color.White, Renderer.Alignement.Center);
+					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString(43), Color.White, Renderer.Alignement.Centered);
 			}
 
 			m_mainMenuSelectionControl.Render();
@@ -327,14 +327,12 @@ namespace Paris.Game.Menu
 
 			switch (i_inputType)
 			{
-				case InputManager.InputType.MonogameKeyboard:
-				case InputManager.InputType.Xbox360Pad1:
-				case InputManager.InputType.Xbox360Pad2:
-				case InputManager.InputType.Xbox360Pad3:
-				case InputManager.InputType.StubKeyboard:
+				case InputManager.InputType.IT_Controller1:
+				case InputManager.InputType.IT_Controller2:
+				case InputManager.InputType.IT_Controller3:
 					Renderer.Singleton.HasNoMouse = true;
 					break;
-				case InputManager.InputType.Mouse:
+				case InputManager.InputType.IT_Keyboard:
 					Renderer.Singleton.HasNoMouse = false;
 					break;
 				default:
@@ -357,9 +355,9 @@ namespace Paris.Game.Menu
 
 			// Keyboard
 			if (InputManager.Singleton.IsKeyJustPressed(Keys.Enter) || InputManager.Singleton.IsMouseLeftJustClicked())
-				return InputManager.InputType.Mouse;
+				return InputManager.InputType.IT_Keyboard;
 
-			return InputManager.InputType.Nobody;
+			return InputManager.InputType.IT_None;
 		}
 
 		private void NoSaveConfirm(bool i_bContinue)
@@ -393,13 +391,13 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_fCameraPos	= 0.0f;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					m_fsm.ChangeState(StateShowTitleScreen);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -408,13 +406,13 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_fCameraPos	= 1.0f;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					m_fsm.ChangeState(StateShowMainMenu);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -423,17 +421,17 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_titleAnim.CurrentAnimation	= 0;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					if (m_titleAnim.Finished)
 					{
 						AudioManager.Singleton.PlayMusic(MAINMENU_MUSIC, false);
 						m_fsm.ChangeState(StateTitleScreenIdle);
 					}
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -442,12 +440,12 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_fLocalTimer				= MAINMENU_PRESSSTART_BLINK_DURACTION;
 					m_bBlinkedOut				= false;
 					m_fAttractModeDelay			= MAINMENU_ATTRACTMODE_DELAY;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					m_fLocalTimer				-= (float)i_gameTime.ElapsedGameTime.TotalSeconds;
 					if (m_fLocalTimer <= 0.0f)
 					{
@@ -463,10 +461,10 @@ namespace Paris.Game.Menu
 					}
 
 					InputManager.InputType someoneSelected = SomeonePressedStart();
-					if (someoneSelected != InputManager.InputType.Nobody)
+					if (someoneSelected != InputManager.InputType.IT_None)
 						PressedStart(someoneSelected);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					m_bBlinkedOut				= true;
 					break;
 			}
@@ -476,14 +474,14 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_titleAnim.CurrentAnimation	= 1;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					if (m_titleAnim.Finished)
 						m_fsm.ChangeState(StateLoadGame);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					m_titleAnim.Visible				= false;
 					break;
 			}
@@ -493,20 +491,20 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					PlayerIndex playerIndex = GameInfo.Singleton.Players[0].m_controller.GetPlayerIndex();
 					SaveSystemBase.Singleton.RequestLoad(GameInfo.Singleton.Save, playerIndex);
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					if (SaveSystemBase.Singleton.Ready)
 					{
 						if (SaveSystemBase.Singleton.PlayerWontSave)
-							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString(45), PopupType.YesOrNo, NoSaveConfirm);
+							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString(45), PopupType.OkBack, NoSaveConfirm);
 						else
 							m_fsm.ChangeState(StateSlideToMainMenu);
 					}
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -515,15 +513,15 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_fInterpolation			= 0.0f;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					CalculateCameraPos(i_gameTime, true);
 					if (m_fCameraPos == 1.0f)
 						m_fsm.ChangeState(StateShowMainMenu);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -532,7 +530,7 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_mainMenuSelectionControl.Items[(int)MenuSelection.ContinueQuest].Hidden				= !SaveSystemBase.Singleton.LoadedSave(GameInfo.Singleton.Players[0].m_controller.GetPlayerIndex());
 					m_mainMenuSelectionControl.Items[(int)MenuSelection.BuyGame].Hidden						= true;
 
@@ -551,12 +549,12 @@ namespace Paris.Game.Menu
 					m_mainMenuSelectionControl.Ready = false;	// don't allow input until the show state is passed.
 					Renderer.Singleton.IsMouseVisible = true;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					AnimatedSelectionItem lastSelectionOnAnim = (AnimatedSelectionItem)m_mainMenuSelectionControl.Items[0];
 					if (lastSelectionOnAnim.Animator.Finished)
 						m_fsm.ChangeState(StateMainMenuIdle);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -565,7 +563,7 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_currentState = MainMenuState.MainMenuIdle;
 					for (int i = 0; i < m_mainMenuSelectionControl.Items.Count; ++i)
 					{
@@ -575,7 +573,7 @@ namespace Paris.Game.Menu
 					ActiveButtons = MenuBase.Buttons.A | MenuBase.Buttons.B;
 					m_mainMenuSelectionControl.Ready = true;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					if (m_mainMenuSelectionControl.Items[(int)MenuSelection.BuyGame].Hidden == false)
 					{
 						m_mainMenuSelectionControl.Selection = 0;
@@ -584,7 +582,7 @@ namespace Paris.Game.Menu
 						m_mainMenuSelectionControl.RefreshPositioning();
 					}
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					ActiveButtons = MenuBase.Buttons.None;
 					m_mainMenuSelectionControl.Ready = false;
 					m_currentState = MainMenuState.Unhandled;
@@ -596,7 +594,7 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					for (int i = 0; i < m_mainMenuSelectionControl.Items.Count; ++i)
 					{
 						AnimatedSelectionItem item = (AnimatedSelectionItem)m_mainMenuSelectionControl.Items[i];
@@ -604,7 +602,7 @@ namespace Paris.Game.Menu
 						item.Animator.CurrentAnimation = 1;
 					}
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					AnimatedSelectionItem lastSelection = (AnimatedSelectionItem)m_mainMenuSelectionControl.Items[0];
 					if (lastSelection.Animator.Finished)
 					{
@@ -617,7 +615,7 @@ namespace Paris.Game.Menu
 						}
 					}
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					m_mainMenuSelectionControl.Visible = false;
 					break;
 			}
@@ -627,15 +625,15 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_fInterpolation			= 1.0f;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					CalculateCameraPos(i_gameTime, false);
 					if (m_fCameraPos == 0.0f)
 						m_fsm.ChangeState(StateShowTitleScreen);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -644,16 +642,16 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_difficultyAnim.CurrentAnimation	= 0;
 					m_difficultySetting.CurrentAnimation = 0;
 					m_difficultySetting.Visible = true;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					if (m_difficultyAnim.Finished)
 						m_fsm.ChangeState(StateDifficultyIdle);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					break;
 			}
 		}
@@ -662,7 +660,7 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_difficultyAnim.CurrentAnimation = 2;
 					m_difficultySetting.Select();
 					m_difficultySetting.CurrentAnimation = 2;
@@ -670,9 +668,9 @@ namespace Paris.Game.Menu
 					ActiveButtons = MenuBase.Buttons.A | MenuBase.Buttons.B;
 					m_currentState = MainMenuState.DifficultyIdle;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					ActiveButtons = MenuBase.Buttons.None;
 					m_currentState = MainMenuState.Unhandled;
 					break;
@@ -683,15 +681,15 @@ namespace Paris.Game.Menu
 		{
 			switch (i_stateStep)
 			{
-				case FSM.StateStep.beginState:
+				case FSM.StateStep.SS_Constructor:
 					m_difficultyAnim.CurrentAnimation = 1;
 					m_difficultySetting.CurrentAnimation = 1;
 					break;
-				case FSM.StateStep.tickState:
+				case FSM.StateStep.SS_Tick:
 					if (m_difficultyAnim.Finished)
 						m_fsm.ChangeState(StateShowMainMenu);
 					break;
-				case FSM.StateStep.endState:
+				case FSM.StateStep.SS_Destructor:
 					m_difficultyAnim.Visible = false;
 					m_difficultySetting.Visible = false;
 					break;

@@ -25,6 +25,7 @@ namespace Paris.Game.Menu
         [Flags]
         public enum Buttons
         {
+            None = 0,
             A = (1 << 0),
             B = (1 << 1),
         }
@@ -135,7 +136,7 @@ namespace Paris.Game.Menu
             }
 
             InputManager.InputType controllerType = m_controller.GetControllerType();
-            bool b_isJoypad = controllerType >= InputManager.InputType.Joypad1 && controllerType <= InputManager.InputType.Joypad4;
+            bool b_isJoypad = controllerType >= InputManager.InputType.IT_Controller1 && controllerType <= InputManager.InputType.IT_Controller4;
 
             if((m_bActiveButtons & Buttons.A) == Buttons.A)
             {
@@ -150,7 +151,7 @@ namespace Paris.Game.Menu
                     renderer.DrawTexture(m_keyJTxt, Vector2.Zero, Vector2.Zero, MENUBASE_BUTTON_A_POS, Vector2.Zero, Color.White);
                     textPos.X += m_keyJTxt.Width;                    
                 }
-                renderer.DrawText(SpriteFontScaleLevel.Medium, MENUBASE_BUTTON_A_POS + textPos, LocManager.Singleton.GetString(40));
+                renderer.DrawText((int)FontData.FontType.FontType_Game, MENUBASE_BUTTON_A_POS + textPos, LocManager.Singleton.GetString(40));
             }
 
             if((m_bActiveButtons & Buttons.B) == Buttons.B)
@@ -166,7 +167,7 @@ namespace Paris.Game.Menu
                     renderer.DrawTexture(m_keyKTxt, Vector2.Zero, Vector2.Zero, MENUBASE_BUTTON_B_POS, Vector2.Zero, Color.White);
                     textPos.X += m_keyKTxt.Width;
                 }
-                renderer.DrawText(SpriteFontScaleLevel.Medium, MENUBASE_BUTTON_B_POS + textPos, LocManager.Singleton.GetString(41));
+                renderer.DrawText((int)FontData.FontType.FontType_Game, MENUBASE_BUTTON_B_POS + textPos, LocManager.Singleton.GetString(41));
             }
         }
 

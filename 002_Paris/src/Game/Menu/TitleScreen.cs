@@ -9,7 +9,6 @@ using Paris.Engine.Context;
 using Paris.Engine.Controller;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.System.Graphics;
 using Paris.System.Input;
 using Paris.System.Utilities;
 using Paris.Engine.System;
@@ -88,7 +87,7 @@ namespace Paris.Game.Menu
                     }
                     
                     InputManager.InputType type = SomeonePressedStart();
-                    if(type != InputManager.InputType.NoInput)
+                    if(type != InputManager.InputType.IT_None)
                     {
                         PressedStart(type);
                     }
@@ -104,14 +103,13 @@ namespace Paris.Game.Menu
 
             switch (i_inputType)
             {
-                case InputManager.InputType.Joypad1:
-                case InputManager.InputType.Joypad2:
-                case InputManager.InputType.Joypad3:
-                case InputManager.InputType.Joypad4:
-                case InputManager.InputType.UnifiedXBox360:
+                case InputManager.InputType.IT_Controller1:
+                case InputManager.InputType.IT_Controller2:
+                case InputManager.InputType.IT_Controller3:
+                case InputManager.InputType.IT_Controller4:
                     Renderer.Singleton.HasNoMouse = true;
                     break;
-                case InputManager.InputType.KeyboardMouse:
+                case InputManager.InputType.IT_Keyboard:
                     Renderer.Singleton.HasNoMouse = false;
                     break;
                 default:
@@ -142,9 +140,9 @@ namespace Paris.Game.Menu
             }
             if(InputManager.Singleton.IsKeyJustPressed(Keys.Enter) || InputManager.Singleton.IsMouseLeftJustClicked())
             {
-                return(InputManager.InputType.KeyboardMouse);
+                return(InputManager.InputType.IT_Keyboard);
             }
-            return InputManager.InputType.NoInput;
+            return InputManager.InputType.IT_None;
         }
         
         public override void Uninit()
@@ -156,12 +154,12 @@ namespace Paris.Game.Menu
         {
             base.Render();
 
-            SpriteFontScaleLevel scale = SpriteFontScaleLevel.Small;
+            int scale = (int)FontData.FontType.FontType_Debug;
             Renderer renderer = Renderer.Singleton;
 
             m_title.Render();
-            renderer.DrawTextAligned(scale, TITLESCREEN_COPY_LINE1_POS, TITLESCREEN_COPY_LINE_1, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Center);
-            renderer.DrawTextAligned(scale, TITLESCREEN_COPY_LINE2_POS, TITLESCREEN_COPY_LINE_2, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Center);
+            renderer.DrawTextAligned(scale, TITLESCREEN_COPY_LINE1_POS, TITLESCREEN_COPY_LINE_1, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Centered);
+            renderer.DrawTextAligned(scale, TITLESCREEN_COPY_LINE2_POS, TITLESCREEN_COPY_LINE_2, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Centered);
             if(!m_bBlinkedOut && m_title.Finished)
             {
                 Vector2 pos = TITLESCREEN_PRESSSTART_POS;

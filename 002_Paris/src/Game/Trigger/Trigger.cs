@@ -13,24 +13,12 @@ using Microsoft.Xna.Framework;
 
 using Paris;
 using Paris.Engine;
-using Paris.System.Graphics;
-using Paris.System.Sound;
 
 using Paris.Engine.Messaging;
 using Paris.Engine.Physic;
-using Paris.Engine.Component.Container;
-using Paris.Engine.Debug;
 using Paris.Engine.Graphics;
-using Paris.Engine.Component;
-using Paris.Engine.WiimoteGameObject;
-using Paris.Engine.Connection;
-using Paris.Engine.Connection.UserControlled;
-using Paris.Engine.GameObjects;
-using Paris.Engine.Crowds;
 using Paris.Engine.Scene;
 using Paris.Engine.System;
-using Paris.Engine.System.Loops;
-using Paris.Engine.Scripting;
 using Microsoft.Xna.Framework.Graphics;
 
 #endregion
@@ -52,7 +40,7 @@ namespace Paris.Game.Trigger
         /// Read only by Init to size the body. Changing Zone on a live trigger moves the editor
         /// outline but not the collision area.
         /// </summary>
-        [GameObjectAttributes(GameObjectAttributes.PropertyScope.ScopeInstance)]
+        [GameObjectAttributes(GameObjectAttributes.PropertyScope.PS_Instance)]
         [Category("Instance")]
         [Description("Zone to trigger")]
         public Rectangle Zone
@@ -67,7 +55,7 @@ namespace Paris.Game.Trigger
             // The body is created here, so subclasses that set up m_body must call base.Init
             // first.
             m_body = new RigidBody( this, m_zone );
-            m_body.CollisionType = CollisionMask.Trigger;
+            m_body.CollisionType = CollisionMask.TRIGGER;
             m_body.Position = Position;
         }
 
@@ -107,7 +95,7 @@ namespace Paris.Game.Trigger
         /// owner that isn't a GameObject2d throws, while a null owner is skipped. An actor reported
         /// several times before the next Tick is queued, and messaged, that many times.
         /// </summary>
-        public virtual bool OnCollision(RigidBody i_bodyContact)
+        public override bool OnCollision(RigidBody i_bodyContact)
         {
             GameObject2d goActor = (GameObject2d)i_bodyContact.Owner;
             if (goActor != null)

@@ -13,16 +13,11 @@ using Paris.System.Input;
 using System.ComponentModel;
 using Paris.Engine.Graphics.Animations;
 using Microsoft.Xna.Framework.Graphics;
-using Paris.Engine.Crowds;
-using Paris.Engine.System.Loops;
 using Paris.Engine.Messaging;
-using Paris.Engine.Connection;
 using Paris.Engine.Audio;
-using Paris.Game.Player;
 using Paris;
 using Microsoft.Xna.Framework;
 using System;
-using Paris.Intelligence;
 
 #endregion
 
@@ -31,7 +26,7 @@ namespace Paris.Game.Trigger
     public class TriggerDialog : Trigger
     {
         /// <summary>
-        /// Defaults to Kid, which Init maps to the Cyrus collision mask.
+        /// Defaults to Kid, which Init maps to the KID collision mask.
         /// </summary>
         private CollideWith m_collideWith = CollideWith.Kid;
 
@@ -43,7 +38,7 @@ namespace Paris.Game.Trigger
         };
 
         [Description("Dialog text to show on trigger")]
-        [GameObjectAttributes(GameObjectAttributes.PropertyScope.ScopeInstance)]
+        [GameObjectAttributes(GameObjectAttributes.PropertyScope.PS_Instance)]
         [Category("Instance")]
         public String DialogText
         {
@@ -57,7 +52,7 @@ namespace Paris.Game.Trigger
         /// </summary>
         [TypeConverter(typeof(EnumTypeConverter))]
         [Category("Instance")]
-        [GameObjectAttributes(GameObjectAttributes.PropertyScope.ScopeInstance)]
+        [GameObjectAttributes(GameObjectAttributes.PropertyScope.PS_Instance)]
         [EnumType(typeof(CollideWith))]
         [Description("Triggered by whom?")]
         public int TriggerWith
@@ -76,9 +71,9 @@ namespace Paris.Game.Trigger
             // it.
             switch (m_collideWith)
             {
-                case CollideWith.Both: m_body.CollideWith = CollisionMask.Cyrus | CollisionMask.Character; break;
-                case CollideWith.Kid: m_body.CollideWith = CollisionMask.Cyrus; break;
-                case CollideWith.Choppy: m_body.CollideWith = CollisionMask.Character; break;
+                case CollideWith.Both: m_body.CollideWith = CollisionMask.KID | CollisionMask.CHOPPER; break;
+                case CollideWith.Kid: m_body.CollideWith = CollisionMask.KID; break;
+                case CollideWith.Choppy: m_body.CollideWith = CollisionMask.CHOPPER; break;
                 default: break;
             }
         }

@@ -6,7 +6,6 @@ using Paris.Engine.Scene;
 using Paris.Engine.Audio;
 using Paris.Engine.System;
 using Paris.Engine.System.Helper;
-using Paris.Engine.Entities;
 using Paris.Engine.Graphics.Animations;
 using Paris.System;
 using Paris.System.Helper;
@@ -14,7 +13,6 @@ using EasyPak;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Paris.Engine.Scene.Cameras;
 using Paris.System.Utilities;
 
 
@@ -42,7 +40,7 @@ namespace Paris.Engine.Context
                 FS_FadingOut = 3
             };
 
-        private Game m_game;
+        private Microsoft.Xna.Framework.Game m_game;
         private IServiceProvider m_services;
         private List<ContextInfo> m_contextInfo = new List<ContextInfo>();
         private FadeState m_eFadeState = FadeState.FS_FadedIn;
@@ -159,7 +157,7 @@ namespace Paris.Engine.Context
             get { return m_services; }
         }
 
-        public ContextManager(Game l_game)
+        public ContextManager(Microsoft.Xna.Framework.Game l_game)
         {
             ms_singleton = this;
             m_game = l_game;

@@ -131,7 +131,7 @@ namespace Paris.Engine.DialogSystem
             {
                 float fHeight = i_vBoxSize.Y - i_vTextOffset.Y * 2f;
                 m_iNbLinesPerBox = (int)(fHeight / m_vLineOffset.Y);
-                System.Utilities.Assert.Throw(m_iNbLinesPerBox >= 0, "Box size too small");
+                global::Paris.System.Utilities.Assert.Throw(m_iNbLinesPerBox >= 0, "Box size too small");
             }
         }
 

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Scene.Scene2d;
+using Paris.Engine.Scene;
 
 namespace Paris.Engine.Effects
 {

@@ -35,7 +35,7 @@ namespace Paris.Engine.Graphics
         private Vector2						m_vPosition     = Vector2.Zero;
 
         private Viewport					m_viewPort;
-        private Game						m_game          = null;
+        private Microsoft.Xna.Framework.Game						m_game          = null;
         private bool						m_bMouseVisible = false;
         private Animations.AnimatedObject2d m_mouseCursor   = null;
         private bool						m_bHasNoMouse   = true;
@@ -99,7 +99,7 @@ namespace Paris.Engine.Graphics
             }
         }
 
-        public Renderer(Game game, bool i_bStartWindowed) 
+        public Renderer(Microsoft.Xna.Framework.Game game, bool i_bStartWindowed) 
         { 
             m_game = game;
             m_graphics = new GraphicsDeviceManager(game);
@@ -226,7 +226,7 @@ namespace Paris.Engine.Graphics
 
         public static Renderer Singleton { get { return ms_instance; } }
 
-        public static Renderer CreateSingleton(Game game, bool i_bStartWindowed)
+        public static Renderer CreateSingleton(Microsoft.Xna.Framework.Game game, bool i_bStartWindowed)
         {
             if ( ms_instance == null )
             {
@@ -343,14 +343,14 @@ namespace Paris.Engine.Graphics
         {
             if( !m_bHasNoMouse && m_bMouseVisible && m_mouseCursor != null )
             {
-                m_mouseCursor.SetPosition( Paris.System.Input.InputManager.Singleton.GetMousePosition() );
+                m_mouseCursor.SetPosition( global::Paris.System.Input.InputManager.Singleton.GetMousePosition() );
                 m_mouseCursor.Render();
             }
         }
 
         public void CreatePixelTexture()
         {
-            m_pixel = Paris.Engine.Context.ContextManager.Singleton().LoadContent<Texture2D>("Global\\pixel");
+            m_pixel = global::Paris.Engine.Context.ContextManager.Singleton().LoadContent<Texture2D>("Global\\pixel");
         }
 
         public void DrawTexture(    Texture2D i_texture

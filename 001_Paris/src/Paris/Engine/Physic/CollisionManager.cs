@@ -7,6 +7,7 @@
  * playfield must be active before Tick runs.
  */
 using System.Collections.Generic;
+using Paris.Engine.Graphics.Animations;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Graphics.Playfield;
 

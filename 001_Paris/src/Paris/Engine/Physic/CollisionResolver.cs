@@ -30,5 +30,10 @@ namespace Paris.Engine.Physic
         TRIGGER     = (1 << 3),//8
         PICKUP      = (1 << 4),//0x10
         ENEMY       = (1 << 5),//0x20
+        HOLE        = (1 << 6),//0x40
+        PROJECTILE  = (1 << 7),//0x80
+        PROPULSED   = (1 << 8),//0x100
+        ENTITIES    = (1 << 9),//0x200
+        PROJ_ENEMY  = (1 << 10),//0x400
     }
 }

@@ -7,7 +7,6 @@
  */
 using Microsoft.Xna.Framework;
 using Paris.System.Utilities;
-using Paris.System.File;
 
 namespace Paris.Engine.Save
 {

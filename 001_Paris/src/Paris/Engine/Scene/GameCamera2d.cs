@@ -4,7 +4,6 @@ using Paris;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Scene;
-using Paris.Engine.Scene.Primitive;
 using Paris.Engine.Scene.HUD;
 using System;
 

@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Paris.Engine.Graphics;
 using Microsoft.Xna.Framework.Graphics;
+using Paris.System.Input;
 
 using Paris.Engine.Context;
 using Paris.Engine.Controller;
@@ -160,7 +161,7 @@ namespace Paris.Engine.System
 
             m_dialog.Render();  // dialog
 
-            bool bIsGamePad = (m_mainController != null && m_mainController.GetControllerType() >= 0 && m_mainController.GetControllerType() <= ControllerType.XBOX_4);
+            bool bIsGamePad = (m_mainController != null && m_mainController.GetControllerType() >= 0 && m_mainController.GetControllerType() <= InputManager.InputType.IT_Controller4);
 
             switch (m_popupType)
             {

@@ -116,13 +116,13 @@ namespace Paris.System.Helper
 
             ApplyFilter();
 
-            m_iStringHeight = (int)(Renderer.Singleton.MeasureString(Renderer.eSpriteFont.Arial, "1").Y * Scale);
+            m_iStringHeight = (int)(Renderer.Singleton.MeasureString((int)FontData.FontType.FontType_Game, "1").Y * Scale);
 
             m_iWidthMax = 0;
             for (int i = 0; i < Count; i++)
             {
                 int iWidth =
-                    (int)(Renderer.Singleton.MeasureString(Renderer.eSpriteFont.Arial,
+                    (int)(Renderer.Singleton.MeasureString((int)FontData.FontType.FontType_Game,
                         m_directoryList[i].filename).X * Scale);
                 if (m_iWidthMax < iWidth)
                 {
@@ -234,7 +234,7 @@ namespace Paris.System.Helper
                     l_color = Color.Gray;
                 }
                 
-                Renderer.Singleton.DrawText(Renderer.eSpriteFont.Arial,
+                Renderer.Singleton.DrawText((int)FontData.FontType.FontType_Game,
                         i_vPos, m_directoryList[i].filename, l_color, Scale);
 
                 i_vPos.Y += SelectionOffset;

@@ -13,6 +13,7 @@ namespace Paris.System.Input
             IT_Controller4,
             IT_Keyboard,
             IT_Touch,
+            IT_Mouse,
             IT_Max,
             IT_None
         };
@@ -20,7 +21,7 @@ namespace Paris.System.Input
         public const float INPUTMANAGER_THUMBSTICK_ACCEPTANCE = 0.1f;
         public const int MAX_CONTROLLERS = 4;
 
-        private Game m_game;
+        private Microsoft.Xna.Framework.Game m_game;
         static private InputManager ms_singleton;
 
         //keyboard
@@ -44,7 +45,7 @@ namespace Paris.System.Input
 
         private bool m_bAllowRumble = true;
 
-        public InputManager(Game i_game)
+        public InputManager(Microsoft.Xna.Framework.Game i_game)
         {
             ms_singleton = this;
             m_game = i_game;

@@ -30,7 +30,7 @@ namespace Paris.Game.Actor.Objects
 
         [EnumType(typeof(VisibleCondition))]
         [TypeConverter(typeof(EnumTypeConverter))]
-        [GameObjectAttributes(GameObjectAttributes.PropertyScope.Class)]
+        [GameObjectAttributes(GameObjectAttributes.PropertyScope.PS_Class)]
         [Category("Class")]
         [Description("Condition for object to be visible")]
         public int VisibilityCondition
@@ -55,7 +55,7 @@ namespace Paris.Game.Actor.Objects
                 {
                     case VisibleCondition.OnlyKeyboard:
                         PlayerController pc1 = GameInfo.Singleton.Players[0].m_controller;
-                        bool isJoypad = (pc1.GetControllerType() >= InputManager.InputType.Joypad1 && pc1.GetControllerType() <= InputManager.InputType.Joypad4);
+                        bool isJoypad = (pc1.GetControllerType() >= InputManager.InputType.IT_Controller1 && pc1.GetControllerType() <= InputManager.InputType.IT_Controller4);
                         Animator.Visible = !isJoypad;
                         break;
                     case VisibleCondition.OnlyFrench:

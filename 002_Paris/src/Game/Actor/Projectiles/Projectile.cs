@@ -1,23 +1,21 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Paris.Engine;
-using Paris.Engine.Context;
-using Paris.Engine.GameObject;
-using Paris.Engine.Graphics.Animations;
-using Paris.System.Helper;
-using Paris.Engine.Physic;
-using FarseerPhysics.Dynamics;
-using FarseerPhysics.Collision.Shapes;
-using Paris.System.FSM;
+using global::Paris.Engine;
+using global::Paris.Engine.Context;
+using global::Paris.Engine.GameObject;
+using global::Paris.Engine.Graphics.Animations;
+using global::Paris.System.Helper;
+using global::Paris.Engine.Physic;
+using nkast.Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Collision.Shapes;
+using global::Paris.System.FSM;
 using System;
-using Paris.Engine.Service;
-using Paris.Game.Sound;
 using Paris;
 using System.ComponentModel;
 
 namespace Paris.Game.Actor.Projectiles
 {
-	public class Projectile : Paris.Engine.Actor2d
+	public class Projectile : global::Paris.Engine.Actor2d
 	{
 		public Projectile()
 		{
@@ -41,7 +39,7 @@ namespace Paris.Game.Actor.Projectiles
         bool m_bPlayedHitSfx = false;
         ProjectileTypes m_type = ProjectileTypes.Fireball;// Type of projectile
 
-        [GameObjectAttributes(GameObjectAttributes.PropertyScope.Instance)]
+        [GameObjectAttributes(GameObjectAttributes.PropertyScope.PS_Instance)]
         [Category("Class"), Description("Travel speed")]
         public float Speed
         {
@@ -50,7 +48,7 @@ namespace Paris.Game.Actor.Projectiles
         }
         
         [TypeConverter(typeof(EnumTypeConverter))]
-        [Category("Class"), Description("Type of projectile"), GameObjectAttributes(GameObjectAttributes.PropertyScope.Instance)]
+        [Category("Class"), Description("Type of projectile"), GameObjectAttributes(GameObjectAttributes.PropertyScope.PS_Instance)]
         [EnumType(typeof(ProjectileTypes))]
         public int ProjectileType
         {
@@ -105,7 +103,7 @@ namespace Paris.Game.Actor.Projectiles
         public override void PostCollision(RigidBody i_contact)
         {
 			base.PostCollision(i_contact);
-            m_fsm.ChangeState(new Paris.System.FSM.FSM.State(StateDead));
+            m_fsm.ChangeState(new global::Paris.System.FSM.FSM.State(StateDead));
 		}
 
         public void SetFriendly(bool i_bFriendly)
@@ -133,12 +131,12 @@ namespace Paris.Game.Actor.Projectiles
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.ENTER:
+                case System.FSM.FSM.StateStep.SS_Constructor:
                     Active = true;
                     Animator.CurrentAnimation = 1;
                     break;
 
-                case System.FSM.FSM.StateStep.TICK:
+                case System.FSM.FSM.StateStep.SS_Tick:
                     if (!IsVisibleOnScreen())
                     {
                         Active = false;
@@ -151,12 +149,12 @@ namespace Paris.Game.Actor.Projectiles
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.ENTER:
+                case System.FSM.FSM.StateStep.SS_Constructor:
                     BodyComponent.Enabled = false;
                     Animator.CurrentAnimation = 0;
                 break;
 
-                case System.FSM.FSM.StateStep.TICK:
+                case System.FSM.FSM.StateStep.SS_Tick:
                     if (Animator.Finished)
                     {
                         Active = false;

@@ -1,7 +1,5 @@
 using Paris.Engine.Graphics.Animations;
 using Microsoft.Xna.Framework;
-using Paris.Engine.GUI.Entity;
-using Paris.Engine.GUI.Images;
 using Paris.System.Input;
 
 namespace Paris.Game.Menu.Control

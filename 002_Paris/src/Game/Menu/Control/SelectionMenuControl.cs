@@ -128,8 +128,8 @@ namespace Paris.Game.Menu.Control
 			// Mouse Handling
 			if (Visible)
 			{
-				if ((GameInfo.Singleton.Players[0].m_inputType == InputManager.InputType.Mouse_Keyboard) ||
-					(GameInfo.Singleton.Players[0].m_inputType == InputManager.InputType.Multi_iPhone))
+				if ((GameInfo.Singleton.Players[0].m_inputType == InputManager.InputType.IT_Keyboard) ||
+					(GameInfo.Singleton.Players[0].m_inputType == InputManager.InputType.IT_Touch))
 				{
 					// Mouse has moved, or button has been clicked
 					Vector2 mousePos = InputManager.Singleton.GetMouseDeltaPosition();

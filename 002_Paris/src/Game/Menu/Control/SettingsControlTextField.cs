@@ -147,16 +147,16 @@ namespace Paris.Game.Menu.Control
 
                 if (Selected || m_sValue.Length > 0)
                 {
-                    renderer.DrawText((Font.Type)FontType, textPos, m_sValue, Color.Black);
+                    renderer.DrawText(FontType, textPos, m_sValue, Color.Black);
                 }
                 else
                 {
-                    renderer.DrawText((Font.Type)FontType, textPos, m_sDefaultValue, Color.Black);
+                    renderer.DrawText(FontType, textPos, m_sDefaultValue, Color.Black);
                 }
 
                 if (Selected && m_sValue.Length < MaxLength)
                 {
-                    textPos.X += renderer.MeasureString((Font.Type)FontType, m_sValue).X;
+                    textPos.X += renderer.MeasureString(FontType, m_sValue).X;
                     m_cursor.SetPosition(textPos);
                     m_cursor.Render();
                 }

@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using Paris.Engine;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.GUI.Images;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Graphics;
 using Paris.System.Input;
 using Paris.Game.Controller;
-using Paris.System.Sound;
 
 namespace Paris.Game.Menu.Control
 {

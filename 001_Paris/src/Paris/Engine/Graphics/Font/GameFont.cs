@@ -15,7 +15,7 @@ namespace Paris.Engine.Graphics.Font
             {
                 if ( m_sTextureFilename != value && value != "" )
                 {
-                    m_texture = Paris.Engine.Context.ContextManager.Singleton().LoadContent<Texture2D>(value);
+                    m_texture = global::Paris.Engine.Context.ContextManager.Singleton().LoadContent<Texture2D>(value);
                 }
                 m_sTextureFilename = value;
             }

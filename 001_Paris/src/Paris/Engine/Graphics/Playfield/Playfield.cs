@@ -180,7 +180,7 @@ namespace Paris.Engine.Graphics.Playfield
         {
             // Assert.Throw has an empty body, so an out-of-range index reaches RemoveAt, and
             // removing index 0 makes the next layer the CollisionLayer.
-            Paris.System.Utilities.Assert.Throw(layerId < m_layerList.Count, "Trying to delete invalid layer");
+            global::Paris.System.Utilities.Assert.Throw(layerId < m_layerList.Count, "Trying to delete invalid layer");
             m_layerList.RemoveAt(layerId);
         }
     }

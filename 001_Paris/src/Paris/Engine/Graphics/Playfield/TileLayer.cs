@@ -289,7 +289,7 @@ namespace Paris.Engine.Graphics.Playfield
             {
                 // Restrict render to camera area
                 Vector2 renderArea = Renderer.Singleton.ScreenSize;
-                Vector3 camPos = Paris.Engine.Scene.Scene2d.Active.GameCamera.Position;
+                Vector3 camPos = global::Paris.Engine.Scene.Scene2d.Active.GameCamera.Position;
                 int startX = (int)Math.Floor((double)(camPos.X / TileScale));
                 int endX = (int)startX + (int)Math.Ceiling(renderArea.X / TileScale) + 1;
                 int startY = (int)Math.Floor((double)(camPos.Y / TileScale));

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine.Audio;
 using Paris.Engine.Controller;
 using Paris.Engine.Graphics;
-using Paris.Engine.Scene.Scene2d;
 
 namespace Paris.Engine.Scene.HUD
 {
