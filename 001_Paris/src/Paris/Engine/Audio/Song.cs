@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
 using Paris.Engine.Context;
+using Paris.System.Helper;
 
 namespace Paris.Engine.Audio
 {
@@ -22,14 +23,13 @@ namespace Paris.Engine.Audio
 
             public StreamInfo(String i_sFilename)
             {
-                i_sFilename = @"Audio\Music\" + i_sFilename;
                 if (ContextManager.RawDataPath != "")
                 {
                     m_fileStream = new FileStream(ContextManager.RawDataPath + @"\" + i_sFilename + ".wav", FileMode.Open, FileAccess.Read);
                 }
                 else
                 {
-                    m_fileStream = new FileStream(@"Content/" + i_sFilename + ".wav", FileMode.Open, FileAccess.Read);
+                    m_fileStream = new FileStream(PathManager.NormalizePath(@"Content/" + i_sFilename + ".wav"), FileMode.Open, FileAccess.Read);
                 }
 
                 BinaryReader reader = new BinaryReader(m_fileStream);

@@ -74,7 +74,7 @@ namespace Paris.Engine.Save
             // Plaintext is never longer than its ciphertext, so a buffer of the input length is
             // big enough to hold the decrypted data.
             byte[] Buffer = new byte[i_mem.Length];
-            CryptoStream.Read(Buffer, 0, Buffer.Length);
+            CryptoStream.ReadAtLeast(Buffer, Buffer.Length, false);
             MemoryStream.Close();
             CryptoStream.Close();
             return Buffer;

@@ -91,7 +91,7 @@ namespace Paris.System.Helper
 
         public static string NormalizePath(string i_sPath)
         {
-            return i_sPath;
+            return i_sPath.Replace('\\', global::System.IO.Path.DirectorySeparatorChar);
         }
     }
 }

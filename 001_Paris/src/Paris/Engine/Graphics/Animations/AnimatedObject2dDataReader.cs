@@ -23,7 +23,7 @@ namespace Paris.Engine.Graphics.Animations
             data.TextureFilename = input.ReadObject<List<string>>();
             // Texture names are relative to the sheet's own folder, so the trailing backslash lets
             // each name be appended directly and loaded through the context manager.
-            string path = global::System.IO.Path.GetDirectoryName(input.AssetName) + @"\";
+            string path = global::System.IO.Path.GetDirectoryName(input.AssetName.Replace(@"\", "/")) + @"\";
             foreach ( string filename in data.TextureFilename )
             {
                 data.Texture.Add( ContextManager.Singleton().LoadContent<Texture2D>(path + filename) );
