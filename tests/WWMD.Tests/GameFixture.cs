@@ -1,0 +1,118 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Paris.Engine.Context;
+using Xunit;
+
+namespace WWMD.Tests
+{
+    /// <summary>
+    /// The game as Program starts it, stepped with a simulated clock instead of the real one.
+    /// </summary>
+    public class TestGame : global::Paris.Paris
+    {
+        private static readonly MethodInfo ms_runQueuedWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+        private TimeSpan m_total = TimeSpan.Zero;
+
+        public void Step(double i_fSeconds = 1.0 / 60.0)
+        {
+            TimeSpan elapsed = TimeSpan.FromSeconds(i_fSeconds);
+            m_total += elapsed;
+            GameTime time = new GameTime(m_total, elapsed);
+            // The window's run loop also runs the graphics work that loading threads queue for it.
+            ms_runQueuedWork.Invoke(null, null);
+            Update(time);
+            if (BeginDraw())
+            {
+                Draw(time);
+                EndDraw();
+            }
+        }
+    }
+
+    public class GameFixture : IDisposable
+    {
+        public readonly TestGame Game;
+        public readonly List<Type> StartSequence = new List<Type>();
+
+        public GameFixture()
+        {
+            // The save goes under the user's Personal folder: keep it out of the real one.
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("wwmd-home").FullName);
+            Game = new TestGame();
+            Game.RunOneFrame();
+            StepUntil(() =>
+            {
+                Context current = CurrentContext;
+                if (current != null && (StartSequence.Count == 0 || StartSequence[^1] != current.GetType()))
+                    StartSequence.Add(current.GetType());
+                return current is global::Paris.Game.Menu.TitleScreen;
+            }, 60);
+        }
+
+        public static Context CurrentContext
+        {
+            get
+            {
+                IList infos = (IList)typeof(ContextManager).GetField("m_contextInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ContextManager.Singleton());
+                if (infos.Count == 0) return null;
+                object info = infos[infos.Count - 1];
+                return (Context)info.GetType().GetField("m_context").GetValue(info);
+            }
+        }
+
+        /// <summary>
+        /// Steps frames until the condition holds, failing after the given simulated seconds.
+        /// </summary>
+        public void StepUntil(Func<bool> i_condition, double i_fMaxSeconds = 20)
+        {
+            for (double t = 0; t < i_fMaxSeconds; t += 1.0 / 60.0)
+            {
+                if (i_condition()) return;
+                Game.Step();
+            }
+            Assert.True(i_condition(), "not reached in " + i_fMaxSeconds + " s; current context: " + CurrentContext);
+        }
+
+        public void Wait(double i_fSeconds)
+        {
+            for (double t = 0; t < i_fSeconds; t += 1.0 / 60.0) Game.Step();
+        }
+
+        public void SwitchTo<T>()
+        {
+            ContextManager.Singleton().SwitchToContext(typeof(T).AssemblyQualifiedName);
+            StepUntil(() => CurrentContext is T && ContextManager.Singleton().Ready);
+        }
+
+        /// <summary>
+        /// Holds the keys down for a frame, as the window's keyboard events would, then lets go.
+        /// </summary>
+        public void Press(params Keys[] i_keys)
+        {
+            SetKeys(new List<Keys>(i_keys));
+            Game.Step();
+            SetKeys(new List<Keys>());
+            Game.Step();
+        }
+
+        private static void SetKeys(List<Keys> i_keys)
+        {
+            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { i_keys });
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
