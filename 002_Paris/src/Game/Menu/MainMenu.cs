@@ -260,6 +260,7 @@ namespace Paris.Game.Menu
 				{
 					GameInfo.Singleton.Save.Reset();
 					GameInfo.Singleton.Save.m_difficulty = m_difficultySetting.Value;
+					ContextManager.Singleton().SwitchToContext(typeof(StoryScreen).AssemblyQualifiedName, 1.0, Color.Black);
 				}
 			}
 		}

@@ -129,6 +129,13 @@ namespace Paris.Game.Menu
 
         }
 
+        protected override void Cancel()
+        {
+            base.Cancel();
+            MainMenu.GoStraightToMainMenu = true;
+            ContextManager.Singleton().SwitchToContext(typeof(MainMenu).AssemblyQualifiedName, 1.0, Color.Black);
+        }
+
         private InputManager.InputType SomeonePressedStart()
         {
             for (int i = 0; i < 3; ++i)

@@ -21,7 +21,7 @@ namespace Paris.Engine.Save
         /// </summary>
         string SavedGamePath()
         {
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
             path += string.Format(SAVESYSTEM_PATH, CompanyName, GameName, Filename);
             return path;
         }
