@@ -50,7 +50,7 @@ namespace WWMD.Tests
                 Context current = CurrentContext;
                 if (current != null && (StartSequence.Count == 0 || StartSequence[^1] != current.GetType()))
                     StartSequence.Add(current.GetType());
-                return current is global::Paris.Game.Menu.TitleScreen;
+                return current is global::Paris.Game.Menu.TitleScreen && Settled;
             }, 60);
         }
 
@@ -63,6 +63,14 @@ namespace WWMD.Tests
                 object info = infos[infos.Count - 1];
                 return (Context)info.GetType().GetField("m_context").GetValue(info);
             }
+        }
+
+        /// <summary>
+        /// No context loading on its thread, no fade, no drapes moving.
+        /// </summary>
+        public static bool Settled
+        {
+            get { return Field<global::System.Threading.Thread>(ContextManager.Singleton(), "m_loadingThread") == null && ContextManager.Singleton().Ready; }
         }
 
         /// <summary>
@@ -86,7 +94,26 @@ namespace WWMD.Tests
         public void SwitchTo<T>()
         {
             ContextManager.Singleton().SwitchToContext(typeof(T).AssemblyQualifiedName);
-            StepUntil(() => CurrentContext is T && ContextManager.Singleton().Ready);
+            StepUntil(() => CurrentContext is T && Settled);
+            Wait(0.1);  // the frame after a load is skipped
+        }
+
+        public static T Field<T>(object i_owner, string i_sName)
+        {
+            return (T)i_owner.GetType().GetField(i_sName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(i_owner);
+        }
+
+        /// <summary>
+        /// Title screen, then Cancel: the main menu straight at its items, with no save loaded.
+        /// </summary>
+        public void OpenMainMenu()
+        {
+            global::Paris.Engine.Save.SaveSystemBase.Singleton.PlayerWontSave = true;
+            global::Paris.Engine.Save.SaveSystemBase.Singleton.PlayerWontSave = false;
+            SwitchTo<global::Paris.Game.Menu.TitleScreen>();
+            Press(Keys.Escape);
+            StepUntil(() => CurrentContext is global::Paris.Game.Menu.MainMenu && Settled);
+            Wait(1);
         }
 
         /// <summary>
