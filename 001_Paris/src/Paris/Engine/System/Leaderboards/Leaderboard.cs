@@ -47,7 +47,7 @@ namespace Paris.Engine.System.Leaderboards
         {
             LeaderboardManager driverMogade = (LeaderboardManager)(LeaderboardManager.Singleton);
 
-            if (response.Success && FetchType == LeaderboardManagerBase.FilterType.Overall )
+            if (response.Success && FetchType == LeaderboardManagerBase.FilterType.MyScore )
             {
                 UserPosition = response.Data.Overall - 1;
                 FetchedBaseRank = (UserPosition / 50) * 50;
