@@ -43,6 +43,7 @@ namespace WWMD.Tests
         {
             // The save goes under the user's Personal folder: keep it out of the real one.
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("wwmd-home").FullName);
+            Assert.NotNull(StandIn.Url);
             Game = new TestGame();
             Game.RunOneFrame();
             StepUntil(() =>
