@@ -137,6 +137,7 @@ namespace Paris.Game.Actor.Projectiles
                     break;
 
                 case System.FSM.FSM.StateStep.SS_Tick:
+                    Position2D += m_vDirection * m_fSpeed * (float)i_gameTime.ElapsedGameTime.TotalSeconds;
                     if (!IsVisibleOnScreen())
                     {
                         Active = false;
