@@ -104,6 +104,11 @@ namespace WWMD.Tests
             return (T)i_owner.GetType().GetField(i_sName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(i_owner);
         }
 
+        public static T Property<T>(object i_owner, string i_sName)
+        {
+            return (T)i_owner.GetType().GetProperty(i_sName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(i_owner);
+        }
+
         /// <summary>
         /// Title screen, then Cancel: the main menu straight at its items, with no save loaded.
         /// </summary>

@@ -72,7 +72,7 @@ namespace Paris.Game.Actor
             base.CreateBody();
 
             BodyComponent.CollisionType = CollisionMask.CHOPPER;
-            BodyComponent.CollideWith = CollisionMask.ENEMY | CollisionMask.HOLE;
+            BodyComponent.CollideWith = CollisionMask.ENEMY | CollisionMask.HOLE | CollisionMask.PLAYFIELD;
             BodyComponent.CollideWithTiles = PlayfieldMask.ALL | PlayfieldMask.CHOPPER;
         }
  

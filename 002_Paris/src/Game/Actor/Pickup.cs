@@ -65,7 +65,7 @@ namespace Paris.Game.Actor
         }
         public override bool OnCollision( RigidBody i_bodyContact )
         {
-            if ( ( i_bodyContact.CollisionType & CollisionMask.ENEMY ) != 0 )
+            if ( ( i_bodyContact.CollisionType & CollisionMask.CHOPPER ) != 0 )
             {
                 if( !AudioManager.Singleton.IsSoundPlaying( ( int )SFXHeader.SoundType.Batterybump ) )
                     AudioManager.Singleton.PlaySound( ( int )SFXHeader.SoundType.Batterybump );
