@@ -1,7 +1,8 @@
 /*
  * Build-time forms of the game's own content types, read from XNA intermediate XML by the
  * standard XmlImporter, and the writers that store them in the order the game's readers
- * (GameFontReader, AnimatedObject2dDataReader and its Animation, Frame and HitBox readers) read.
+ * (GameFontReader, AnimatedObject2dDataReader and its Animation, Frame and HitBox readers,
+ * EditorObjectReader and PropertyDataReader) read.
  */
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -51,6 +52,47 @@ namespace WWMD.Pipeline
     {
         public int Type;
         public Rectangle Rect;
+    }
+
+    /// <summary>
+    /// A game object template: the class to create and the properties to set on it.
+    /// </summary>
+    public class GameObjectTemplateContent
+    {
+        public string TypeName;
+        public List<PropertyContent> Properties = new List<PropertyContent>();
+    }
+
+    public struct PropertyContent
+    {
+        public string Name;
+        public object Value;
+    }
+
+    [ContentTypeWriter]
+    public class GameObjectTemplateWriter : ContentTypeWriter<GameObjectTemplateContent>
+    {
+        protected override void Write(ContentWriter output, GameObjectTemplateContent value)
+        {
+            output.Write(value.TypeName);
+            output.WriteObject(value.Properties);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.EditorObjectReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.GameObject2d, WWMD"; }
+    }
+
+    [ContentTypeWriter]
+    public class PropertyWriter : ContentTypeWriter<PropertyContent>
+    {
+        protected override void Write(ContentWriter output, PropertyContent value)
+        {
+            output.Write(value.Name);
+            output.WriteObject(value.Value);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.PropertyDataReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.PropertyData, WWMD"; }
     }
 
     [ContentTypeWriter]

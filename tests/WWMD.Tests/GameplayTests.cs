@@ -294,6 +294,19 @@ namespace WWMD.Tests
         }
 
         [Fact]
+        public void NpcSpawnerPlacesItsNpcsInTheLevel()
+        {
+            Add<Paris.Game.Spawner.NPCSpawner>(Vector2.Zero);
+            Start();
+            Tick(1.0 / 60);
+            List<GameObject2d> npcs = m_scene.GameObject2dList.Select(d => d.m_gameObject).Where(o => o.GetType() == typeof(Paris.Engine.GameObject.AnimatedGameObject)).ToList();
+            Assert.Equal(50, npcs.Count);
+            Assert.All(npcs, npc => Assert.True(npc.Initialized && new Rectangle(0, 0, 40 * 32 + 1, 8 * 32 + 1).Contains(npc.Position2D)));  // edges included
+            m_scene.Reset();  // the spawned ones go, a new batch comes
+            Assert.Equal(50, m_scene.GameObject2dList.Count(d => d.m_gameObject.GetType() == typeof(Paris.Engine.GameObject.AnimatedGameObject)));
+        }
+
+        [Fact]
         public void CameraFollowsKidAndChoppieAndKeepsKidOnScreen()
         {
             Kid kid = AddActor<Kid>(new Vector2(300, 176));
