@@ -17,9 +17,11 @@ namespace WWMD.Tests
     {
         private static readonly MethodInfo ms_runQueuedWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
         private TimeSpan m_total = TimeSpan.Zero;
+        private readonly int m_iThread = Environment.CurrentManagedThreadId;
 
         public void Step(double i_fSeconds = 1.0 / 60.0)
         {
+            Assert.Equal(m_iThread, Environment.CurrentManagedThreadId);
             TimeSpan elapsed = TimeSpan.FromSeconds(i_fSeconds);
             m_total += elapsed;
             GameTime time = new GameTime(m_total, elapsed);

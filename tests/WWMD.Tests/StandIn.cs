@@ -5,7 +5,8 @@ using LeaderboardService;
 using Xunit;
 
 // The game and the stand-in are one per process, and MOGADE_URL is read when a driver is built.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// One test thread: the game's graphics belong to the thread that created it.
+[assembly: CollectionBehavior(DisableTestParallelization = true, MaxParallelThreads = 1)]
 
 namespace WWMD.Tests
 {
