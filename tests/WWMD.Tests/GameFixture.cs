@@ -129,15 +129,15 @@ namespace WWMD.Tests
         /// </summary>
         public void Press(params Keys[] i_keys)
         {
-            SetKeys(new List<Keys>(i_keys));
+            SetKeys(i_keys);
             Game.Step();
-            SetKeys(new List<Keys>());
+            SetKeys();
             Game.Step();
         }
 
-        private static void SetKeys(List<Keys> i_keys)
+        public static void SetKeys(params Keys[] i_keys)
         {
-            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { i_keys });
+            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new List<Keys>(i_keys) });
         }
 
         public void Dispose()

@@ -48,7 +48,7 @@ namespace WWMD.Tests
         public void Dispose()
         {
             m_scene.Uninit();
-            SetKeys();
+            GameFixture.SetKeys();
         }
 
         private T Add<T>(Vector2 i_vPos, params (string, object)[] i_properties) where T : GameObject2d
@@ -72,14 +72,9 @@ namespace WWMD.Tests
             m_scene.Load();
         }
 
-        private static void SetKeys(params Keys[] i_keys)
-        {
-            typeof(Keyboard).GetMethod("SetKeys", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { new List<Keys>(i_keys) });
-        }
-
         private void Tick(double i_fSeconds, params Keys[] i_held)
         {
-            SetKeys(i_held);
+            GameFixture.SetKeys(i_held);
             for (double t = 0; t < i_fSeconds; t += 1.0 / 60.0)
             {
                 TimeSpan elapsed = TimeSpan.FromSeconds(1.0 / 60.0);
@@ -88,7 +83,7 @@ namespace WWMD.Tests
                 InputManager.Singleton.Tick(time);
                 m_scene.Tick(time);
             }
-            SetKeys();
+            GameFixture.SetKeys();
         }
 
         [Fact]
