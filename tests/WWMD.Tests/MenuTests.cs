@@ -151,6 +151,30 @@ namespace WWMD.Tests
             InputManager.Singleton.AllowRumble = true;
         }
 
+        private string HelpState
+        {
+            get { return GameFixture.Field<object>(GameFixture.CurrentContext, "m_currentState").ToString(); }
+        }
+
+        [Fact]
+        public void ControlsPageAndTheCreditsPagesGoBackToHelpAndOptions()
+        {
+            m_fixture.SwitchTo<HelpAndOptions>();
+            m_fixture.StepUntil(() => HelpState == "HelpIdle");
+            m_fixture.Press(Keys.Down);
+            m_fixture.Press(Keys.Enter);
+            m_fixture.StepUntil(() => HelpState == "ControlsIdle");
+            m_fixture.Press(Keys.Escape);
+            m_fixture.StepUntil(() => HelpState == "HelpIdle");
+
+            for (int i = 0; i < 3; i++)  // the menu opens on its first item again
+                m_fixture.Press(Keys.Down);
+            m_fixture.Press(Keys.Enter);
+            m_fixture.StepUntil(() => HelpState == "CreditsIdle");
+            m_fixture.StepUntil(() => HelpState == "HelpIdle", 60);  // the pages turn by themselves
+            Assert.Equal(3, GameFixture.Field<int>(GameFixture.CurrentContext, "m_iCreditPage"));
+        }
+
         [Fact]
         public void HowToPlayWrapsItsTwentySlidesAndCancelGoesBack()
         {
