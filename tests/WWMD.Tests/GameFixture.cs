@@ -94,10 +94,18 @@ namespace WWMD.Tests
             for (double t = 0; t < i_fSeconds; t += 1.0 / 60.0) Game.Step();
         }
 
+        // LeaderboardMenu is internal to the game.
+        public static readonly Type LEADERBOARD_MENU = typeof(global::Paris.Game.Menu.MainMenu).Assembly.GetType("Paris.Game.Menu.LeaderboardMenu");
+
         public void SwitchTo<T>()
         {
-            ContextManager.Singleton().SwitchToContext(typeof(T).AssemblyQualifiedName);
-            StepUntil(() => CurrentContext is T && Settled);
+            SwitchTo(typeof(T));
+        }
+
+        public void SwitchTo(Type i_context)
+        {
+            ContextManager.Singleton().SwitchToContext(i_context.AssemblyQualifiedName);
+            StepUntil(() => CurrentContext?.GetType() == i_context && Settled);
             Wait(0.1);  // the frame after a load is skipped
         }
 

@@ -81,7 +81,6 @@ namespace WWMD.Tests
     public class RankingsTests
     {
         private readonly GameFixture m_fixture;
-        private static readonly Type LEADERBOARD_MENU = typeof(Paris.Game.Menu.MainMenu).Assembly.GetType("Paris.Game.Menu.LeaderboardMenu");
 
         public RankingsTests(GameFixture i_fixture)
         {
@@ -95,8 +94,8 @@ namespace WWMD.Tests
 
         private void OpenRankings()
         {
-            ContextManager.Singleton().SwitchToContext(LEADERBOARD_MENU.AssemblyQualifiedName);
-            m_fixture.StepUntil(() => GameFixture.CurrentContext?.GetType() == LEADERBOARD_MENU && GameFixture.Settled && GameFixture.Field<bool>(GameFixture.CurrentContext, "m_bIdle"));
+            m_fixture.SwitchTo(GameFixture.LEADERBOARD_MENU);
+            m_fixture.StepUntil(() => GameFixture.Field<bool>(GameFixture.CurrentContext, "m_bIdle"));
         }
 
         private static Driver GameDriver

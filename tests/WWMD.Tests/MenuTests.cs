@@ -22,9 +22,6 @@ namespace WWMD.Tests
             m_fixture = i_fixture;
         }
 
-        // LeaderboardMenu is internal to the game.
-        private static readonly System.Type LEADERBOARD_MENU = typeof(MainMenu).Assembly.GetType("Paris.Game.Menu.LeaderboardMenu");
-
         private void PressAndReach<T>(params Keys[] i_keys)
         {
             PressAndReach(typeof(T), i_keys);
@@ -42,7 +39,7 @@ namespace WWMD.Tests
         public void CancelOnTitleOpensMainMenuWhoseRankingsAndOptionsOpenTheirScreens()
         {
             m_fixture.OpenMainMenu();
-            PressAndReach(LEADERBOARD_MENU, Keys.Down, Keys.Enter);
+            PressAndReach(GameFixture.LEADERBOARD_MENU, Keys.Down, Keys.Enter);
             PressAndReach<MainMenu>(Keys.Escape);
             PressAndReach<HelpAndOptions>(Keys.Down, Keys.Down, Keys.Enter);
             PressAndReach<MainMenu>(Keys.Escape);
