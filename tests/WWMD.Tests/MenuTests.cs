@@ -61,15 +61,18 @@ namespace WWMD.Tests
         [Fact]
         public void NewGameOverASaveAsksFirst()
         {
+            ContextManager.Singleton().Popup.MainController = null;  // as at a fresh start: no one has pressed start
             m_fixture.OpenMainMenu();
             SaveSystemBase.Singleton.RequestLoad(GameInfo.Singleton.Save, Microsoft.Xna.Framework.PlayerIndex.One);
             SaveSystemBase.Singleton.RequestSave(GameInfo.Singleton.Save, Microsoft.Xna.Framework.PlayerIndex.One);
             m_fixture.StepUntil(() => SaveSystemBase.Singleton.LoadedSave(Microsoft.Xna.Framework.PlayerIndex.One));
             m_fixture.Press(Keys.Enter);
             Assert.True(ContextManager.Singleton().Popup.Visible);
-            m_fixture.Press(Keys.Escape);
+            m_fixture.Press(Keys.Enter);  // OK: overwrite
             Assert.False(ContextManager.Singleton().Popup.Visible);
-            Assert.IsType<MainMenu>(GameFixture.CurrentContext);
+            m_fixture.StepUntil(() => GameFixture.Field<object>(GameFixture.CurrentContext, "m_currentState").ToString() == "DifficultyIdle");
+            m_fixture.Press(Keys.Enter);
+            m_fixture.StepUntil(() => GameFixture.CurrentContext is StoryScreen);
         }
 
         [Fact]

@@ -133,6 +133,7 @@ namespace Paris.Game.Menu
         {
             base.Cancel();
             MainMenu.GoStraightToMainMenu = true;
+            ContextManager.Singleton().Popup.MainController = GameInfo.Singleton.Players[0].m_controller;
             ContextManager.Singleton().SwitchToContext(typeof(MainMenu).AssemblyQualifiedName, 1.0, Color.Black);
         }
 
