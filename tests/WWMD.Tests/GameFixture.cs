@@ -68,12 +68,17 @@ namespace WWMD.Tests
             }
         }
 
+        public static bool Loading
+        {
+            get { return Field<global::System.Threading.Thread>(ContextManager.Singleton(), "m_loadingThread") != null; }
+        }
+
         /// <summary>
         /// No context loading on its thread, no fade, no drapes moving.
         /// </summary>
         public static bool Settled
         {
-            get { return Field<global::System.Threading.Thread>(ContextManager.Singleton(), "m_loadingThread") == null && ContextManager.Singleton().Ready; }
+            get { return !Loading && ContextManager.Singleton().Ready; }
         }
 
         /// <summary>
@@ -104,6 +109,7 @@ namespace WWMD.Tests
 
         public void SwitchTo(Type i_context)
         {
+            StepUntil(() => !Loading);  // a load still running would race this one
             ContextManager.Singleton().SwitchToContext(i_context.AssemblyQualifiedName);
             StepUntil(() => CurrentContext?.GetType() == i_context && Settled);
             Wait(0.1);  // the frame after a load is skipped
