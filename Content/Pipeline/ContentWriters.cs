@@ -2,7 +2,8 @@
  * Build-time forms of the game's own content types, read from XNA intermediate XML by the
  * standard XmlImporter, and the writers that store them in the order the game's readers
  * (GameFontReader, AnimatedObject2dDataReader and its Animation, Frame and HitBox readers,
- * EditorObjectReader and PropertyDataReader) read.
+ * EditorObjectReader and PropertyDataReader, SceneReader, PlayfieldReader, LayerReader,
+ * TileLayerReader, TileReader and GameObjectDataReader) read.
  */
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -67,6 +68,181 @@ namespace WWMD.Pipeline
     {
         public string Name;
         public object Value;
+    }
+
+    /// <summary>
+    /// A level: its playfield's path, what the scene shows and plays, and its object list.
+    /// </summary>
+    public class SceneContent
+    {
+        public string PlayfieldPath;
+        [ContentSerializer(Optional = true)]
+        public int TypeOfLevel;
+        [ContentSerializer(Optional = true)]
+        public Vector2 Offset;
+        public Color BackgroundColor;
+        [ContentSerializer(Optional = true)]
+        public string HUDType = "";
+        [ContentSerializer(Optional = true)]
+        public string SceneMusicCue = "";
+        [ContentSerializer(Optional = true)]
+        public bool UseEarclip = true;
+        public List<GameObjectDataContent> GameObjects = new List<GameObjectDataContent>();
+    }
+
+    /// <summary>
+    /// One object of a level's list: a type name or a template path, and its properties.
+    /// </summary>
+    public class GameObjectDataContent : GameObjectTemplateContent
+    {
+    }
+
+    public class PlayfieldContent
+    {
+        public List<LayerContent> Layers = new List<LayerContent>();
+    }
+
+    public class LayerContent
+    {
+        public string Description;
+        [ContentSerializer(Optional = true)]
+        public bool Hidden;
+    }
+
+    /// <summary>
+    /// Rows are written top to bottom, one digit a tile id (0 is empty); the game's map is
+    /// indexed by column first.
+    /// </summary>
+    public class TileLayerContent : LayerContent
+    {
+        public int TilesetWidth;
+        public int TileSize;
+        public int TileScale;
+        public List<string> Rows = new List<string>();
+        public string TilesetFilename;
+    }
+
+    public class TileContent
+    {
+        public int Id;
+        public int Effect;
+    }
+
+    /// <summary>
+    /// One column of a tile map. The standard list writer can't name the game's type for a list
+    /// of lists, so a column is written as the list of tiles the game reads.
+    /// </summary>
+    public class TileColumnContent : List<TileContent>
+    {
+    }
+
+    [ContentTypeWriter]
+    public class SceneWriter : ContentTypeWriter<SceneContent>
+    {
+        protected override void Write(ContentWriter output, SceneContent value)
+        {
+            output.Write(value.PlayfieldPath);
+            output.Write(value.TypeOfLevel);
+            output.Write(value.Offset);
+            output.WriteObject(value.BackgroundColor);
+            output.Write(value.HUDType);
+            output.Write(value.SceneMusicCue);
+            output.Write(value.UseEarclip);
+            output.WriteObject(value.GameObjects);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.Scene.SceneReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.Scene.Scene2d, WWMD"; }
+    }
+
+    [ContentTypeWriter]
+    public class GameObjectDataWriter : ContentTypeWriter<GameObjectDataContent>
+    {
+        protected override void Write(ContentWriter output, GameObjectDataContent value)
+        {
+            output.Write(value.TypeName);
+            output.WriteObject(value.Properties);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.GameObjectDataReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.GameObjectLayer+GameObjectData, WWMD"; }
+    }
+
+    [ContentTypeWriter]
+    public class PlayfieldWriter : ContentTypeWriter<PlayfieldContent>
+    {
+        protected override void Write(ContentWriter output, PlayfieldContent value)
+        {
+            output.WriteObject(value.Layers);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.PlayfieldReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.Playfield, WWMD"; }
+    }
+
+    [ContentTypeWriter]
+    public class LayerWriter : ContentTypeWriter<LayerContent>
+    {
+        protected override void Write(ContentWriter output, LayerContent value)
+        {
+            output.Write(value.Description);
+            output.Write(value.Hidden);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.Layer+LayerReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.Layer, WWMD"; }
+    }
+
+    [ContentTypeWriter]
+    public class TileLayerWriter : ContentTypeWriter<TileLayerContent>
+    {
+        protected override void Write(ContentWriter output, TileLayerContent value)
+        {
+            output.WriteRawObject<LayerContent>(value);
+            output.Write(value.TilesetWidth);
+            output.Write(value.TileSize);
+            output.Write(value.TileScale);
+            List<TileColumnContent> map = new List<TileColumnContent>();
+            for (int x = 0; x < value.Rows[0].Length; x++)
+            {
+                TileColumnContent column = new TileColumnContent();
+                foreach (string row in value.Rows)
+                    column.Add(new TileContent { Id = row[x] - '0' });
+                map.Add(column);
+            }
+            output.WriteObject(map);
+            output.Write(value.TilesetFilename);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.TileLayer+TileLayerReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.TileLayer, WWMD"; }
+    }
+
+    [ContentTypeWriter]
+    public class TileColumnWriter : ContentTypeWriter<TileColumnContent>
+    {
+        protected override void Write(ContentWriter output, TileColumnContent value)
+        {
+            output.Write(value.Count);
+            foreach (TileContent tile in value)
+                output.WriteObject(tile);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Microsoft.Xna.Framework.Content.ListReader`1[[Paris.Engine.Graphics.Playfield.Tile, WWMD]]"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "System.Collections.Generic.List`1[[Paris.Engine.Graphics.Playfield.Tile, WWMD]]"; }
+    }
+
+    [ContentTypeWriter]
+    public class TileWriter : ContentTypeWriter<TileContent>
+    {
+        protected override void Write(ContentWriter output, TileContent value)
+        {
+            output.Write(value.Id);
+            output.Write(value.Effect);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.TileReader, WWMD"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.Tile, WWMD"; }
     }
 
     [ContentTypeWriter]

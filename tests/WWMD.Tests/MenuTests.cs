@@ -200,6 +200,9 @@ namespace WWMD.Tests
             m_fixture.SwitchTo<EndCredits>();
             PressAndReach<MainMenu>(Keys.Enter);
             m_fixture.SwitchTo<LevelSelection>();
+            Paris.System.Helper.DirectoryStructure levels = GameFixture.Field<Paris.System.Helper.DirectoryStructure>(GameFixture.CurrentContext, "m_dirStructure");
+            Assert.Equal(1, levels.Count);
+            Assert.Equal("World002.xnb", levels.GetFilename(0));
             PressAndReach<MainMenu>(Keys.Escape);
         }
     }

@@ -1,7 +1,12 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Paris.Engine;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
+using Paris.Engine.Scene;
+using Paris.Game.Actor;
 using Paris.Game.Menu;
 using Xunit;
 
@@ -30,6 +35,28 @@ namespace WWMD.Tests
             m_fixture.Wait(3);  // the title animation plays before PRESS START
             m_fixture.Press(Keys.Enter);
             m_fixture.StepUntil(() => GameFixture.CurrentContext is StoryScreen);
+        }
+
+        [Fact]
+        public void TheStorysLevelLoadsWithKidAndChoppieAndKidLandsAndWalks()
+        {
+            ContextManager.Singleton().SwitchToContext("2d\\Level\\Scene2d\\World002", 1.0, Color.Black);  // as StoryScreen does
+            m_fixture.StepUntil(() => GameFixture.CurrentContext is Scene2d && GameFixture.Settled);
+            Scene2d scene = (Scene2d)GameFixture.CurrentContext;
+            Assert.Same(scene, Scene2d.Active);
+            GameObject2d[] objects = scene.GameObject2dList.Select(d => d.m_gameObject).ToArray();
+            Kid kid = Assert.Single(objects.OfType<Kid>());
+            Assert.Single(objects.OfType<Choppie>());
+
+            Assert.True(kid.Position.Y < 170);  // placed above the ground
+            m_fixture.Wait(2);
+            Assert.Equal(192, kid.Position.Y, 0);  // on the ground's top
+
+            float startX = kid.Position.X;
+            GameFixture.SetKeys(Keys.Right);
+            m_fixture.Wait(1);
+            GameFixture.SetKeys();
+            Assert.True(kid.Position.X > startX + 5);
         }
 
         [Fact]
