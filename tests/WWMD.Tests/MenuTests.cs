@@ -70,7 +70,7 @@ namespace WWMD.Tests
             Assert.True(ContextManager.Singleton().Popup.Visible);
             m_fixture.Press(Keys.Enter);  // OK: overwrite
             Assert.False(ContextManager.Singleton().Popup.Visible);
-            m_fixture.StepUntil(() => GameFixture.Field<object>(GameFixture.CurrentContext, "m_currentState").ToString() == "DifficultyIdle");
+            m_fixture.StepUntil(() => MenuState == "DifficultyIdle");
             m_fixture.Press(Keys.Enter);
             m_fixture.StepUntil(() => GameFixture.CurrentContext is StoryScreen);
         }
@@ -91,7 +91,7 @@ namespace WWMD.Tests
             AudioManager.Singleton.MusicVolume = 0.8f;
 
             m_fixture.Press(Keys.Enter);  // PRESS ENTER: back to the items
-            m_fixture.StepUntil(() => GameFixture.Field<object>(GameFixture.CurrentContext, "m_currentState").ToString() == "MainMenuIdle");
+            m_fixture.StepUntil(() => MenuState == "MainMenuIdle");
         }
 
         [Fact]
@@ -151,7 +151,7 @@ namespace WWMD.Tests
             InputManager.Singleton.AllowRumble = true;
         }
 
-        private string HelpState
+        private string MenuState
         {
             get { return GameFixture.Field<object>(GameFixture.CurrentContext, "m_currentState").ToString(); }
         }
@@ -160,18 +160,18 @@ namespace WWMD.Tests
         public void ControlsPageAndTheCreditsPagesGoBackToHelpAndOptions()
         {
             m_fixture.SwitchTo<HelpAndOptions>();
-            m_fixture.StepUntil(() => HelpState == "HelpIdle");
+            m_fixture.StepUntil(() => MenuState == "HelpIdle");
             m_fixture.Press(Keys.Down);
             m_fixture.Press(Keys.Enter);
-            m_fixture.StepUntil(() => HelpState == "ControlsIdle");
+            m_fixture.StepUntil(() => MenuState == "ControlsIdle");
             m_fixture.Press(Keys.Escape);
-            m_fixture.StepUntil(() => HelpState == "HelpIdle");
+            m_fixture.StepUntil(() => MenuState == "HelpIdle");
 
             for (int i = 0; i < 3; i++)  // the menu opens on its first item again
                 m_fixture.Press(Keys.Down);
             m_fixture.Press(Keys.Enter);
-            m_fixture.StepUntil(() => HelpState == "CreditsIdle");
-            m_fixture.StepUntil(() => HelpState == "HelpIdle", 60);  // the pages turn by themselves
+            m_fixture.StepUntil(() => MenuState == "CreditsIdle");
+            m_fixture.StepUntil(() => MenuState == "HelpIdle", 60);  // the pages turn by themselves
             Assert.Equal(3, GameFixture.Field<int>(GameFixture.CurrentContext, "m_iCreditPage"));
         }
 
