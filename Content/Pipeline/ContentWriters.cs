@@ -160,8 +160,7 @@ namespace WWMD.Pipeline
     {
         protected override void Write(ContentWriter output, GameObjectDataContent value)
         {
-            output.Write(value.TypeName);
-            output.WriteObject(value.Properties);
+            output.WriteRawObject<GameObjectTemplateContent>(value);
         }
 
         public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "Paris.Engine.Graphics.Playfield.GameObjectDataReader, WWMD"; }
