@@ -120,6 +120,8 @@ namespace LeaderboardService
             byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
             i_context.Response.StatusCode = status;
             i_context.Response.ContentType = "application/json";
+            // No idle connection is left open: closing the listener would answer it with an empty 200.
+            i_context.Response.KeepAlive = false;
             i_context.Response.OutputStream.Write(body, 0, body.Length);
             i_context.Response.Close();
         }
