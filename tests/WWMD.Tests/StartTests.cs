@@ -40,6 +40,7 @@ namespace WWMD.Tests
         [Fact]
         public void TheStorysLevelLoadsWithKidAndChoppieAndKidLandsAndWalks()
         {
+            m_fixture.StepUntil(() => !GameFixture.Loading);  // a load still running would race this one, as in SwitchTo
             ContextManager.Singleton().SwitchToContext("2d\\Level\\Scene2d\\World002", 1.0, Color.Black);  // as StoryScreen does
             m_fixture.StepUntil(() => GameFixture.CurrentContext is Scene2d && GameFixture.Settled);
             Scene2d scene = (Scene2d)GameFixture.CurrentContext;
