@@ -27,6 +27,7 @@ namespace WWMD.Tests
             GameTime time = new GameTime(m_total, elapsed);
             // The window's run loop also runs the graphics work that loading threads queue for it.
             ms_runQueuedWork.Invoke(null, null);
+            FrameworkDispatcher.Update();  // as the run loop does before each Update: streamed sound takes its buffers back
             Update(time);
             if (BeginDraw())
             {

@@ -197,6 +197,10 @@ namespace WWMD.Tests
             Tick(1, Keys.T);
             Tick(1, Keys.G);
             Assert.Null(LastLine());  // once only
+
+            Scene2d.Active.DialogBox.Play("Bye\n", 0.5f);  // a text that ends on a line break, shown to its end
+            Tick(2);
+            Assert.Null(LastLine());
         }
 
         [Fact]
@@ -258,6 +262,50 @@ namespace WWMD.Tests
             Assert.Equal(0, animator.CurrentAnimation);
             MessageSystem.Singleton().SendMessage(null, (int)MessageType.Die, null);
             Assert.Equal(1, animator.CurrentAnimation);
+        }
+
+        private class Listener : ParisObject
+        {
+            public readonly List<ParisObject> Senders = new List<ParisObject>();
+
+            public Listener()
+            {
+                LinkMessage((int)MessageType.Stop);
+            }
+
+            public override void ProcessMessage(ParisObject i_sender, int i_messageType, MessageExtraInfo i_param)
+            {
+                Senders.Add(i_sender);
+                UnlinkMessage(i_messageType);  // as an object that goes away on the message
+            }
+        }
+
+        [Fact]
+        public void ABroadcastReachesEachListenerFromItsSenderThoughTheyUnlinkOnIt()
+        {
+            Listener first = new Listener(), second = new Listener();
+            ParisObject sender = new ParisObject();
+            MessageSystem.Singleton().SendMessage(sender, (int)MessageType.Stop, null);
+            Assert.Same(sender, Assert.Single(first.Senders));
+            Assert.Same(sender, Assert.Single(second.Senders));
+        }
+
+        [Fact]
+        public void BodiesStopOnTheGroundAfterAShortStepAndAfterALongFrame()
+        {
+            GameObject2d box = Add<GameObject2d>(new Vector2(100, 100));
+            Start();
+            RigidBody body = new RigidBody(box, new Rectangle(-8, -16, 16, 16)) { Position = new Vector3(100, 182, 0) };
+            body.Displacement.MaxSpeed = new Vector3(0, 480, 0);
+            Tick(1.0 / 60);
+            Assert.Equal(190, body.Position.Y, 1);  // 2 short of the ground: not held back
+            Tick(1.0 / 60);
+            Assert.Equal(192, body.Position.Y, 1);
+
+            body.Position = new Vector3(100, 100, 0);
+            body.Displacement.MaxSpeed = new Vector3(0, 560, 0);
+            m_scene.Tick(new GameTime(m_total, TimeSpan.FromSeconds(0.25)));  // a long frame: 140 px, past the ground's first row
+            Assert.Equal(192, body.Position.Y, 1);
         }
 
         [Fact]

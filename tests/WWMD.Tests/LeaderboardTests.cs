@@ -182,6 +182,11 @@ namespace WWMD.Tests
             Assert.Equal(70, world3.UserPosition);
             Assert.Equal(50, world3.FetchedBaseRank);
             Assert.Equal(20, GameFixture.Field<int>(GameFixture.CurrentContext, "m_iSelection"));
+
+            for (int i = 0; i < 21; i++)  // up past the page's first row: the page before it
+                m_fixture.Press(Microsoft.Xna.Framework.Input.Keys.Up);
+            WaitIdle();
+            Assert.Equal(0, world3.FetchedBaseRank);
         }
 
         [Fact]

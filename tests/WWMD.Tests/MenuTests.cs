@@ -95,6 +95,28 @@ namespace WWMD.Tests
         }
 
         [Fact]
+        public void ASongNotLoopedStopsAtItsEndAndTheSongAskedForLastIsTheOnePlayed()
+        {
+            AudioManager audio = AudioManager.Singleton;
+            audio.PlayMusic("", true);
+            m_fixture.Wait(1);  // fades out what earlier screens played
+            audio.PlayMusic("Audio\\Music\\BGM_EndCredits", false);
+            m_fixture.StepUntil(() => audio.IsMusicPlaying);
+            audio.PlayMusic("Audio\\Music\\BGM_Title", false);       // stops the song and queues the title
+            audio.PlayMusic("Audio\\Music\\BGM_EndCredits", false);  // asked for again while it stops
+            Song song = GameFixture.Field<Song>(audio, "m_currentSong");
+            for (int i = 0; i < 600 && !song.IsStopped; i++)  // its 2 s are played in real time
+            {
+                System.Threading.Thread.Sleep(10);
+                m_fixture.Game.Step();
+            }
+            Assert.True(song.IsStopped);
+            m_fixture.Wait(0.5);
+            Assert.Same(song, GameFixture.Field<Song>(audio, "m_currentSong"));
+            Assert.Equal("Audio\\Music\\BGM_EndCredits", GameFixture.Field<string>(audio, "m_songFilename"));
+        }
+
+        [Fact]
         public void ExitFadesOutAndQuits()
         {
             m_fixture.OpenMainMenu();

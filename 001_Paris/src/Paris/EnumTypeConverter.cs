@@ -123,10 +123,10 @@ namespace Paris
                                 //add value if goes attrib visibles
                                 if (addValue)
                                 {
-                                    m_enumValues.Add(enumNames[i]);
+                                    m_enumValues.Add(fieldInfo[i].Name);
                                     // Unboxing the enum value to int works when the enum's
                                     // underlying type is int.
-                                    m_intValue.Add((int)values.GetValue(i));
+                                    m_intValue.Add((int)fieldInfo[i].GetValue(null));
                                 }
 
                             }

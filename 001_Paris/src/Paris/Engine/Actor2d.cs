@@ -150,7 +150,7 @@ namespace Paris.Engine
             if (BodyComponent != null)
             {
                 BodyComponent.Enabled = true;
-                BodyComponent.Position = Position;
+                BodyComponent.Position = Position + m_vBodyOffset;
                 BodyComponent.Displacement.Speed = Vector3.Zero;
             }
         }
@@ -167,7 +167,7 @@ namespace Paris.Engine
             if (CollisionBox != Rectangle.Empty && BodyComponent == null)
             {
                 BodyComponent = new RigidBody(this, CollisionBox);
-                BodyComponent.Position = Position;
+                BodyComponent.Position = Position + m_vBodyOffset;
             }
         }
 

@@ -51,15 +51,20 @@ namespace Paris.Engine
                 else if (value is int)
                 {
                     int index = (int)value;
-                    // An index past the end gives the last name; with 3 names, 5 gives the third.
+                    // An index past the end gives the last name; with 3 names, 5 gives the third. A
+                    // negative index, or one into an empty list, shows as an empty string.
+                    if (index < 0 || cameraLocations.Count == 0)
+                        return "";
                     if ( index >= cameraLocations.Count )
                         return cameraLocations[cameraLocations.Count-1];
                     return cameraLocations[(int)value];
                 }
                 else if (value is string)
                 {
-                    // The string must already be a listed name; the list's own copy is returned.
+                    // A listed name gives the list's own copy; any other shows as an empty string.
                     int index = cameraLocations.IndexOf((string)value);
+                    if (index == -1)
+                        return "";
                     return cameraLocations[index];
                 }
             }

@@ -82,7 +82,7 @@ namespace Paris.Game.Actor
             }
 
             BodyComponent.Displacement.MaxSpeed = KID_GRAVITY_MAX;
-            BodyComponent.Displacement.Acceleration = KID_GRAVITY_MAX;
+            BodyComponent.Displacement.Acceleration = KID_GRAVITY;
 
             m_fOutOfRangeTimer = KID_OUT_OF_RANGE_CHAT_DELAY;
             m_fsm.SetState( new FSM.State( StateIdle ) );
@@ -166,7 +166,7 @@ namespace Paris.Game.Actor
                     m_fOutOfRangeTimer -= ( float )i_gameTime.ElapsedGameTime.TotalSeconds;
                     if( m_fOutOfRangeTimer <= 0 )
                     {
-                        m_fOutOfRangeTimer = KID_WALK_SPEED;
+                        m_fOutOfRangeTimer = KID_OUT_OF_RANGE_CHAT_DELAY;
                         Scene2d.Active.DialogBox.Play( "Choppy you piece of shit!", 5f );
                     }
                 }

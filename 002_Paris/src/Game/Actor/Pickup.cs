@@ -73,6 +73,7 @@ namespace Paris.Game.Actor
                 BodyComponent.Displacement.MaxSpeed = new Vector3( i_bodyContact.Displacement.Speed.X, BodyComponent.Displacement.MaxSpeed.Y, 0 );
                 BodyComponent.Displacement.Speed = new Vector3( i_bodyContact.Displacement.Speed.X, BodyComponent.Displacement.MaxSpeed.Y, 0 );
                 m_bChoppyHit = true;
+                m_bCollidedWithChopper = true;
             }
             else if ( ( i_bodyContact.CollisionType & CollisionMask.KID ) != 0 )
             {

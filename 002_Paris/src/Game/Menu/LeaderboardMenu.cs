@@ -83,10 +83,10 @@ namespace Paris.Game.Menu
             {
                 case InputManager.InputType.IT_Keyboard:
                 case InputManager.InputType.IT_Mouse:
-                    m_filterButton = ContextManager.Singleton().LoadContent<Texture2D>(LEADERBOARD_FILTER_BUTTON);
+                    m_filterButton = ContextManager.Singleton().LoadContent<Texture2D>(LEADERBOARD_FILTER_KEY);
                     break;
                 default:
-                    m_filterButton = ContextManager.Singleton().LoadContent<Texture2D>(LEADERBOARD_FILTER_KEY);
+                    m_filterButton = ContextManager.Singleton().LoadContent<Texture2D>(LEADERBOARD_FILTER_BUTTON);
                     break;
             }
 

@@ -141,6 +141,11 @@ namespace Paris.Game.Menu
         public override void Uninit()
         {
             base.Uninit();
+            if (m_sfx != null)
+            {
+                m_sfx.Dispose();
+                m_sfx = null;
+            }
         }
 
         public override void Render()
@@ -180,6 +185,10 @@ namespace Paris.Game.Menu
                     m_animatedLogo.Visible = false;
                 }
 
+                if (m_sfx != null)
+                {
+                    m_sfx.Dispose();
+                }
                 m_sfx = null;
                 m_bStartedSfx = false;
 

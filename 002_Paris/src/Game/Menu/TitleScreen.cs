@@ -139,7 +139,7 @@ namespace Paris.Game.Menu
 
         private InputManager.InputType SomeonePressedStart()
         {
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i <= (int)InputManager.InputType.IT_Controller4; ++i)
             {
                 if(InputManager.Singleton.IsButtonJustPressed(i, Microsoft.Xna.Framework.Input.Buttons.Start))
                 {

@@ -331,6 +331,8 @@ namespace Paris.Engine.Audio
                     // A song that is still playing is left untouched rather than restarted.
                     if ((m_currentSong.IsPlaying == false) || m_currentSong.IsStopping)
                     {
+                        // The song asked for again replaces one queued behind it.
+                        m_nextSongFilename = "";
                         m_currentSong.Play(i_bLoop);
                         m_currentSong.Volume = MusicVolume;
                     }

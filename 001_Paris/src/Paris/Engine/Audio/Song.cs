@@ -168,7 +168,7 @@ namespace Paris.Engine.Audio
         public float DimVolume
         {
             get { return m_fDimVolume; }
-            set { m_fDimFadeIncrement = (m_fCurrentDimVolume - value) / SONG_DIM_DURATION; m_fDimVolume = value; }
+            set { m_fDimFadeIncrement = (value - m_fCurrentDimVolume) / SONG_DIM_DURATION; m_fDimVolume = value; }
         }
 
         private void LoadMainSong(String i_sFilename)
@@ -188,7 +188,7 @@ namespace Paris.Engine.Audio
             {
                 int readSize = m_streams[m_iCurrentStream].DataSize - m_streams[m_iCurrentStream].CurrentPos;
 
-                if (m_bLoop == false && m_iCurrentStream >= m_streams.Count && m_soundEffect.PendingBufferCount == 0 && readSize == 0)
+                if (m_bLoop == false && m_iCurrentStream >= m_streams.Count - 1 && m_soundEffect.PendingBufferCount == 0 && readSize == 0)
                 {
                     m_soundEffect.Stop();
                 }
@@ -319,7 +319,7 @@ namespace Paris.Engine.Audio
 
         private void BufferNeededEvent(Object sender, EventArgs e)
         {
-            int readSize = m_streams[m_iCurrentStream].DataSize - m_streams[0].CurrentPos;
+            int readSize = m_streams[m_iCurrentStream].DataSize - m_streams[m_iCurrentStream].CurrentPos;
 
             if (m_bLoop || readSize != 0)
             {

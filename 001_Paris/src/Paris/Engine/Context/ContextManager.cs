@@ -503,9 +503,9 @@ namespace Paris.Engine.Context
                         m_fDrapePos = m_fDesiredDrapePos;
                         if (m_fDrapePos == (Constants.GAME_SCREENSIZE.X * 0.5f))
                         {
-                            if (m_iDrapeCloseSoundID >= 0)
+                            if (m_iDrapeSlideSoundID >= 0)
                             {
-                                AudioManager.Singleton.StopSound(m_iDrapeCloseSoundID);
+                                AudioManager.Singleton.StopSound(m_iDrapeSlideSoundID);
                             }
                             if (Scene2d.Active != null)
                             {

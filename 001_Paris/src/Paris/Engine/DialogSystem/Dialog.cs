@@ -213,6 +213,7 @@ namespace Paris.Engine.DialogSystem
                     if (iLength + (int)renderer.MeasureString(FontType, sWordWithoutReturn).X > m_fTextWidth)
                     {
                         m_sDialog.Add(words[iWord].Substring(0, iPos));
+                        m_sDialog.Add("");
                     }
                     else
                     {
@@ -300,7 +301,7 @@ namespace Paris.Engine.DialogSystem
                                     for (int ii = 0; ii < m_choiceList.Count; ++ii)
                                     {
                                         Vector2 vSize = Renderer.Singleton.MeasureString(m_choiceList[ii]);
-                                        Rectangle rect = new Rectangle((int)(m_vChoicePos[ii].X), (int)(m_vChoicePos[ii].Y), (int)(vSize.X), (int)(vSize.Y));
+                                        Rectangle rect = new Rectangle((int)(m_vChoicePos[ii].X + Offset.X), (int)(m_vChoicePos[ii].Y + Offset.Y), (int)(vSize.X), (int)(vSize.Y));
                                         if (rect.Contains((int)(vMousePos.X), (int)(vMousePos.Y)))
                                         {
                                             m_iSelectedChoice = ii;
@@ -364,7 +365,8 @@ namespace Paris.Engine.DialogSystem
                         {
                             m_iCurrentLetter++;
                         }
-                        if (!m_bDone && m_sDialog[m_iCurrentBlock * m_iNbLinesPerBox + m_iCurrentLine][m_iCurrentLetter] != ' ')
+                        string sLine = m_sDialog[m_iCurrentBlock * m_iNbLinesPerBox + m_iCurrentLine];
+                        if (!m_bDone && m_iCurrentLetter < sLine.Length && sLine[m_iCurrentLetter] != ' ')
                         {
                             m_fDelayLetter = DIALOG_TEXT_SPEED;
                         }

@@ -63,7 +63,7 @@ namespace Paris.Engine.Graphics
                     Vector2 vDisplaySize = GetDisplaySize();
                     vDisplaySize.Y = vDisplaySize.Y - 40;
 
-                    while(v.X > vDisplaySize.X|| v.Y > vDisplaySize.Y && iGameScale > 1)
+                    while((v.X > vDisplaySize.X|| v.Y > vDisplaySize.Y) && iGameScale > 1)
                     {
                         iGameScale--;
                         v = Constants.GAME_SCREENSIZE * iGameScale;

@@ -24,11 +24,12 @@ namespace Paris.Engine.Messaging
         {
             if (i_messageType < m_links.Count)
             {
-                foreach (ParisObject recipient in m_links[i_messageType])
+                // A copy: a recipient may link or unlink while it handles the message.
+                foreach (ParisObject recipient in m_links[i_messageType].ToList())
                 {
                     if (recipient.HasFocus)
                     {
-                        recipient.ProcessMessage(recipient, i_messageType, i_param);
+                        recipient.ProcessMessage(i_sender, i_messageType, i_param);
                     }
                 }
             }

@@ -73,9 +73,9 @@ namespace Paris.Engine.Physic
 
                     for (int j = i + 1; j < m_rigidBodies.Count; j++)
                     {
-                        // Enabled is read again for each j, so a body disabled by an OnCollision
-                        // earlier in this Tick is skipped by later pairs.
-                        if (m_rigidBodies[j].Enabled)
+                        // Enabled is read again for each j, so a body, i or j, disabled by an
+                        // OnCollision earlier in this Tick is skipped by later pairs.
+                        if (m_rigidBodies[i].Enabled && m_rigidBodies[j].Enabled)
                         {
                             bool remainEnabled = false;
                             bool collisionPass = false;
@@ -137,7 +137,7 @@ namespace Paris.Engine.Physic
                     }
 
                     //colision with playfield if needed
-                    if ((m_rigidBodies[i].CollideWith & CollisionMask.PLAYFIELD) != 0)
+                    if (m_rigidBodies[i].Enabled && (m_rigidBodies[i].CollideWith & CollisionMask.PLAYFIELD) != 0)
                         m_rigidBodies[i].DoPlayfieldCollision(l_collisionLayer);
 
 

@@ -142,7 +142,11 @@ namespace Paris.Engine.Physic
 
     public virtual void DoPlayfieldCollision(TileLayer i_tileLayer)
     {
-      Rectangle rBoundingBox = GetCollisionAtWorldPos();
+      // The rays run from where the box was before this frame's move to where it is now: the
+      // box at the previous position's whole pixels, each ray then moved by its fraction.
+      Rectangle rBoundingBox = CollisionRect;
+      rBoundingBox.Offset((Int32)m_vPreviousPos.X, (Int32)m_vPreviousPos.Y);
+      Vector2 vFraction = new Vector2(m_vPreviousPos.X - (Int32)m_vPreviousPos.X, m_vPreviousPos.Y - (Int32)m_vPreviousPos.Y);
       m_vDispOffset = Displacement.Position - m_vPreviousPos;
       m_vPlayfieldCollision = Vector2.Zero;
       m_raycastsStart.Clear();
@@ -220,6 +224,14 @@ namespace Paris.Engine.Physic
           new Vector2(rBoundingBox.X, rBoundingBox.Y + rBoundingBox.Height),
           vPosOffset,
           TileLayer.DirectionTests.Left);
+
+        for (Int32 i = 0; i < m_raycastsStart.Count; i++)
+        {
+          TileLayer.RayCastInfo ray = m_raycastsStart[i];
+          ray.m_vStart += vFraction;
+          ray.m_vEnd += vFraction;
+          m_raycastsStart[i] = ray;
+        }
 
         // Do raycasts
         Boolean bCollided = false;
@@ -299,7 +311,7 @@ namespace Paris.Engine.Physic
         for (Int32 i = 0; i < m_raycastsStart.Count; i++)
         {
           renderer.DrawLine(
-            m_raycastsStart[i].m_vStart, m_raycastsStart[i].m_vEnd, Color.White);
+            m_raycastsStart[i].m_vStart - vCamPos, m_raycastsStart[i].m_vEnd - vCamPos, Color.White);
         }
       }
 

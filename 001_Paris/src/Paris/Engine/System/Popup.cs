@@ -137,8 +137,9 @@ namespace Paris.Engine.System
                 case PopupType.OkBack:
                 case PopupType.Ok:
 
-                    if (m_callback != null) m_callback(true);
+                    PopupChoiceCallback acceptCallback = m_callback;
                     Hide();
+                    if (acceptCallback != null) acceptCallback(true);
                     break;
             }
         }
@@ -149,8 +150,9 @@ namespace Paris.Engine.System
             {
                 case PopupType.OkBack:
 
-                    if (m_callback != null) m_callback(false);
+                    PopupChoiceCallback cancelCallback = m_callback;
                     Hide();
+                    if (cancelCallback != null) cancelCallback(false);
                     break;
             }
         }

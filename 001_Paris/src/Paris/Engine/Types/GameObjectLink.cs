@@ -40,9 +40,9 @@ namespace Paris.Engine.Types
             }
             set
             {
-                // Only the stored name changes here. An object already cached is still returned by
-                // Name and GetLink.
+                // The cached object is dropped, so Name and GetLink resolve the new name.
                 m_sGameObjectName = value;
+                m_gameObject = null;
             }
         }
         public GameObject2d GetLink()

@@ -25,8 +25,7 @@ namespace Paris.System.FSM
 
         public void Tick(Microsoft.Xna.Framework.GameTime gameTime)
         {
-            UpdateState();
-            m_bChangedState = false;
+            m_bChangedState = UpdateState();
 
             // execute the current state function
             if (m_currentState != null)

@@ -69,7 +69,7 @@ namespace Paris.System.Helper
         {
             if (Filter != "")
             {
-                for(int i = Count-1; i > 0; --i)
+                for(int i = Count-1; i >= 0; --i)
                 {
                     int iFoundAtIndex = m_directoryList[i].filename.LastIndexOf(Filter);
                     if (!m_directoryList[i].isDirectory && 

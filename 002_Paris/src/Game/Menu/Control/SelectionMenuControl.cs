@@ -90,8 +90,9 @@ namespace Paris.Game.Menu.Control
 					m_iSelectedItem = 0;
 				}
 
-				if ((Items[m_iSelectedItem].Hidden) ||
-					(Items[m_iSelectedItem].Disabled))
+				if (((Items[m_iSelectedItem].Hidden) ||
+					(Items[m_iSelectedItem].Disabled)) &&
+					Items.Exists(item => !item.Hidden && !item.Disabled))
 				{
 					Selection += increment;
 				}

@@ -126,8 +126,8 @@ namespace Paris.Game.Menu.Control
             if (m_iMaxLength == 0 || m_sValue.Length + i_text.Length <= m_iMaxLength)
             {
                 m_sValue += i_text;
+                ChangedValue();
             }
-            ChangedValue();
         }
 
         public override void Render()
@@ -154,7 +154,7 @@ namespace Paris.Game.Menu.Control
                     renderer.DrawText(FontType, textPos, m_sDefaultValue, Color.Black);
                 }
 
-                if (Selected && m_sValue.Length < MaxLength)
+                if (Selected && (MaxLength == 0 || m_sValue.Length < MaxLength))
                 {
                     textPos.X += renderer.MeasureString(FontType, m_sValue).X;
                     m_cursor.SetPosition(textPos);

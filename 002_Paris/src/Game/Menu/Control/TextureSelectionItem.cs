@@ -54,8 +54,8 @@ namespace Paris.Game.Menu.Control
                     Vector2 vCenter = Vector2.Zero;
                     if (i_bCentered)
                     {
-                        Rectangle r = m_selected.Bounds;
-                        vCenter = new Vector2(r.Center.X, m_selected.Bounds.Center.Y);
+                        Rectangle r = chosenTexture.Bounds;
+                        vCenter = new Vector2(r.Center.X, r.Center.Y);
                     }
                     renderer.DrawTexture(chosenTexture, Vector2.Zero, Vector2.Zero, vDrawPos, Vector2.Zero, 0, vCenter, SpriteEffects.None, Color.White, 1f);
                 }
@@ -70,8 +70,8 @@ namespace Paris.Game.Menu.Control
                 Vector2 vCenter = Vector2.Zero;
                 if (i_bCentered)
                 {
-                    Rectangle r = m_selected.Bounds;
-                    vCenter = new Vector2(r.Center.X, m_selected.Bounds.Center.Y);
+                    Rectangle r = m_unselected.Bounds;
+                    vCenter = new Vector2(r.Center.X, r.Center.Y);
                 }
                 retVal = new Rectangle((int)(i_vPos.X + Position2D.X - vCenter.X), (int)(i_vPos.Y + Position2D.Y - vCenter.Y), m_unselected.Width, m_unselected.Height);
             }

@@ -41,31 +41,37 @@ namespace Paris.Engine.Graphics.Font
 
         private Texture2D m_texture=null;
 
+        // The colour is baked into each font's texture (OutlineWhite, OutlineBeige), so i_color is not applied.
         public void Render(Vector2 i_vpos, string i_text, Color i_color, float i_fScale)
         {
             if ( m_texture != null )
             {
-                Render(Renderer.Singleton, i_text, i_vpos, m_texture, Characters, CharacterSpacing, BaseCharacter, Baseline, SpaceSize);
+                Render(Renderer.Singleton, i_text, i_vpos, m_texture, Characters, CharacterSpacing, BaseCharacter, Baseline, SpaceSize, i_fScale);
             }
         }
 
         public static void Render( Renderer i_renderer, string i_sText, Vector2 i_vPos, Texture2D i_texture
-                                            ,List<Rectangle> i_characters, int i_spacing, int i_baseCharacter, int i_baseline, int i_spaceSize)
+                                            ,List<Rectangle> i_characters, int i_spacing, int i_baseCharacter, int i_baseline, int i_spaceSize, float i_fScale)
         {
             Vector2 vPos = i_vPos;		
-		    vPos.Y -= i_baseline;
+		    vPos.Y -= i_baseline * i_fScale;
             for ( int i = 0; i < i_sText.Length; i++ )
             {
                 int character = i_sText[i];
                 if ( character == ' ')
                 {
-                    vPos.X += i_spaceSize;
+                    vPos.X += i_spaceSize * i_fScale;
                 }
                 else
                 {
                     character -= i_baseCharacter;
                     if ( character >= 0 && character < i_characters.Count )
                     {
+                        if(i > 0)
+                        {
+    				        vPos.X += i_spacing * i_fScale;
+                        }
+
                         Vector2 vSourceTopLeftCorner = new Vector2(i_characters[character].X,i_characters[character].Y); 
 		                Vector2 vCharacterSize = new Vector2(i_characters[character].Width,i_characters[character].Height);
 
@@ -73,16 +79,11 @@ namespace Paris.Engine.Graphics.Font
                                                 ,vSourceTopLeftCorner
                                                 ,vCharacterSize
                                                 ,vPos
-                                                ,vCharacterSize
+                                                ,vCharacterSize * i_fScale
                                                 ,Color.White
                         );
 
-                        vPos.X += vCharacterSize.X;
-
-                        if(i > 0)
-                        {
-    				        vPos.X += i_spacing;
-                        }
+                        vPos.X += vCharacterSize.X * i_fScale;
                     }
                 }
             }

@@ -61,8 +61,12 @@ namespace Paris.Engine.Graphics.Font
 
         public override bool ContainsChar(char i_char)
         {
-            int character = i_char - m_gameFont.BaseCharacter;
-            return (character >= 0 && character < m_gameFont.Characters.Count);
+            if ( m_gameFont != null )
+            {
+                int character = i_char - m_gameFont.BaseCharacter;
+                return (character >= 0 && character < m_gameFont.Characters.Count);
+            }
+            return base.ContainsChar(i_char);
         }
 	}
 }

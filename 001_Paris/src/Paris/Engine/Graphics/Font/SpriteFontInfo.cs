@@ -47,7 +47,12 @@ namespace Paris.Engine.Graphics.Font
 
         public override bool ContainsChar(char i_char)
         {
-            return m_spriteFont.Characters.Contains(i_char);
+            if (m_spriteFont != null)
+            {
+                return m_spriteFont.Characters.Contains(i_char);
+            }
+
+            return base.ContainsChar(i_char);
         }
     }
 }

@@ -402,8 +402,8 @@ namespace Paris.Engine.Graphics.Playfield
         }
 
         /// <summary>
-        /// Position is set before Init so initialisation sees the placement, and Reset follows
-        /// Init. The entry comes from a template, so it is saveable and survives Reset.
+        /// Position is set before Init so initialisation sees the placement, and Load then Reset
+        /// follow Init. The entry comes from a template, so it is saveable and survives Reset.
         /// </summary>
         public GameObjectData CreateObject(string i_sFilename, Vector2 i_vPos)
         {
@@ -412,6 +412,7 @@ namespace Paris.Engine.Graphics.Playfield
 
             newObj.m_gameObject.Position2D = i_vPos;
             newObj.m_gameObject.Init();
+            newObj.m_gameObject.Load();
 
             newObj.m_gameObject.Reset();
             return newObj;

@@ -533,22 +533,22 @@ namespace Paris.Engine.Graphics.Playfield
                 vTileCorner.Y -= vTileCorner.Y % TileScale;
                 if (Math.Abs(vDepth.X) > Math.Abs(vDepth.Y))
                 {
-                    if (TestTile(true, vTileCorner, i_ray, out i_intersection))
+                    if (TestTile(true, vTileCorner, i_ray, i_vEnd, out i_intersection))
                     {
                         return true;
                     }
-                    if (TestTile(false, vTileCorner, i_ray, out i_intersection))
+                    if (TestTile(false, vTileCorner, i_ray, i_vEnd, out i_intersection))
                     {
                         return true;
                     }
                 }
                 else
                 {
-                    if (TestTile(false, vTileCorner, i_ray, out i_intersection))
+                    if (TestTile(false, vTileCorner, i_ray, i_vEnd, out i_intersection))
                     {
                         return true;
                     }
-                    if (TestTile(true, vTileCorner, i_ray, out i_intersection))
+                    if (TestTile(true, vTileCorner, i_ray, i_vEnd, out i_intersection))
                     {
                         return true;
                     }
@@ -568,9 +568,9 @@ namespace Paris.Engine.Graphics.Playfield
             return TileMap[(int)i_vPos.X][(int)i_vPos.Y];
         }
 
-        private bool TestTile(bool i_bTestX, Vector2 i_vTileCorner, RayCastInfo i_ray, out Vector2 i_intersection)
+        private bool TestTile(bool i_bTestX, Vector2 i_vTileCorner, RayCastInfo i_ray, Vector2 i_vEnd, out Vector2 i_intersection)
         {
-            Vector2 vStart = i_ray.m_vStart, vEnd = i_ray.m_vEnd;
+            Vector2 vStart = i_ray.m_vStart, vEnd = i_vEnd;
             Vector2 vDepth = vEnd - vStart;
             Vector2 vTilePos = ConvertCoordToTile(vEnd);
             i_intersection = Vector2.Zero;

@@ -99,7 +99,7 @@ namespace Paris.Engine.System.Leaderboards
             m_iUserPosition = -1;
             FetchedBaseRank = i_baseRank;
             FetchType = i_fetchType;
-           
+            m_lastRefresh = DateTime.Now;
         }
 
         public virtual void GetNextPage()
