@@ -99,8 +99,6 @@ namespace Paris
                             // Static public fields of an enum are its members; the instance field
                             // holding the value is left out.
                             FieldInfo[] fieldInfo = enumType.GetFields(BindingFlags.Static|BindingFlags.Public|BindingFlags.GetField);
-                            string[] enumNames = Enum.GetNames(enumType);
-                            Array values = Enum.GetValues(enumType);
 
 
 
