@@ -33,43 +33,43 @@ namespace Paris.Engine.System.Leaderboards
         {
             base.Refresh(i_baseRank, i_fetchType);
 
-            LeaderboardManager driverMogade = (LeaderboardManager)(LeaderboardManager.Singleton);
+            LeaderboardManager leaderboardManager = (LeaderboardManager)LeaderboardManager.Singleton;
 
             m_bRefreshing = true;
 
             UserPosition = -1;
             // Fetch user position
-            driverMogade.MogadeDriver.GetRanks(m_key, driverMogade.Username, driverMogade.UserUniqueID, PlayerRankReceived);
+            leaderboardManager.MogadeDriver.GetRanks(m_key, leaderboardManager.Username, leaderboardManager.UserUniqueID, PlayerRankReceived);
 
         }
 
         private void PlayerRankReceived(Mogade.Response<Mogade.Ranks> response)
         {
-            LeaderboardManager driverMogade = (LeaderboardManager)(LeaderboardManager.Singleton);
+            LeaderboardManager leaderboardManager = (LeaderboardManager)LeaderboardManager.Singleton;
 
             if (response.Success && FetchType == LeaderboardManagerBase.FilterType.MyScore )
             {
                 UserPosition = response.Data.Overall - 1;
-                FetchedBaseRank = (UserPosition / 50) * 50;
+                FetchedBaseRank = (UserPosition / LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE) * LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE;
             }
 
-            driverMogade.MogadeDriver.GetLeaderboard(m_key, Mogade.LeaderboardScope.Overall, (FetchedBaseRank / 50) + 1, 50, LeaderBoardReceived);
+            leaderboardManager.MogadeDriver.GetLeaderboard(m_key, Mogade.LeaderboardScope.Overall, (FetchedBaseRank / LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE) + 1, LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE, LeaderBoardReceived);
         }
 
         private void LeaderBoardReceived(Mogade.Response<Mogade.LeaderboardScores> response)
         {
-            LeaderboardManager driverMogade = (LeaderboardManager)(LeaderboardManager.Singleton);
+            LeaderboardManager leaderboardManager = (LeaderboardManager)LeaderboardManager.Singleton;
 
             if (response.Success == true)
             {
                 // Fill the leaderboards info
                 for (int iScore = 0; iScore < response.Data.Scores.Count; iScore++)
                 {
-                    m_highScores.Add(new HighScoreInfo(response.Data.Scores[iScore].UserName, (int)(response.Data.Scores[iScore].Points)));
+                    m_highScores.Add(new HighScoreInfo(response.Data.Scores[iScore].UserName, response.Data.Scores[iScore].Points));
                 }
 
                 // next page
-                driverMogade.MogadeDriver.GetLeaderboard(m_key, Mogade.LeaderboardScope.Overall, (FetchedBaseRank / 50) + 2, 50, LeaderBoardNextPageReceived);
+                leaderboardManager.MogadeDriver.GetLeaderboard(m_key, Mogade.LeaderboardScope.Overall, (FetchedBaseRank / LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE) + 2, LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE, LeaderBoardNextPageReceived);
             }
 
             m_bRefreshing = false;
@@ -85,7 +85,7 @@ namespace Paris.Engine.System.Leaderboards
                 // Fill the next page buffer
                 for (int iScore = 0; iScore < response.Data.Scores.Count; iScore++)
                 {
-                    m_highScoresNextPage.Add(new HighScoreInfo(response.Data.Scores[iScore].UserName, (int)(response.Data.Scores[iScore].Points)));
+                    m_highScoresNextPage.Add(new HighScoreInfo(response.Data.Scores[iScore].UserName, response.Data.Scores[iScore].Points));
                 }
             }
 
@@ -96,16 +96,16 @@ namespace Paris.Engine.System.Leaderboards
         {
             base.PostScore(i_iScore);
 
-            LeaderboardManager driverMogade = (LeaderboardManager)(LeaderboardManager.Singleton);
+            LeaderboardManager leaderboardManager = (LeaderboardManager)LeaderboardManager.Singleton;
 
             Mogade.Score oScore = new Mogade.Score();
 
-            oScore.UserName = driverMogade.Username;
+            oScore.UserName = leaderboardManager.Username;
             oScore.Points = i_iScore;
             oScore.Dated = DateTime.Now;
 
             // send score to mogade
-            driverMogade.MogadeDriver.SaveScore(m_key, oScore, driverMogade.UserUniqueID, SaveScoreComplete);
+            leaderboardManager.MogadeDriver.SaveScore(m_key, oScore, leaderboardManager.UserUniqueID, SaveScoreComplete);
         }
 
         public override void GetNextPage()
@@ -117,12 +117,12 @@ namespace Paris.Engine.System.Leaderboards
             {
                 // copy existent next page list
                 m_highScores = new List<HighScoreInfo>(m_highScoresNextPage);
-                FetchedBaseRank += 50;
+                FetchedBaseRank += LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE;
 
-                LeaderboardManager driverMogade = (LeaderboardManager)(LeaderboardManager.Singleton);
+                LeaderboardManager leaderboardManager = (LeaderboardManager)LeaderboardManager.Singleton;
 
                 // next page
-                driverMogade.MogadeDriver.GetLeaderboard(m_key, Mogade.LeaderboardScope.Overall, (FetchedBaseRank / 50) + 2, 50, LeaderBoardNextPageReceived);
+                leaderboardManager.MogadeDriver.GetLeaderboard(m_key, Mogade.LeaderboardScope.Overall, (FetchedBaseRank / LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE) + 2, LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE, LeaderBoardNextPageReceived);
             }
         }
 
@@ -135,11 +135,11 @@ namespace Paris.Engine.System.Leaderboards
                 m_highScoresNextPage = new List<HighScoreInfo>(m_highScores);
                 m_highScores = new List<HighScoreInfo>(m_highScoresPreviousPage);
                 m_highScoresPreviousPage.Clear();
-                FetchedBaseRank -= 50;
+                FetchedBaseRank -= LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE;
             }
             else
             {
-                Refresh(FetchedBaseRank - 50, LeaderboardManagerBase.FilterType.Overall);
+                Refresh(FetchedBaseRank - LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE, LeaderboardManagerBase.FilterType.Overall);
             }
 
         }
