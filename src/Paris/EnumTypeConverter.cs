@@ -68,9 +68,7 @@ namespace Paris
             {
                 // Looks up the exact name and returns the int at the same index; FillValues must
                 // already have run through GetStandardValues or ConvertTo.
-                int intEnum = m_intValue[m_enumValues.IndexOf((string)value)];
-
-                return intEnum;
+                return m_intValue[m_enumValues.IndexOf((string)value)];
             }
 
             return base.ConvertFrom(context, culture, value);
@@ -102,7 +100,7 @@ namespace Paris
 
 
 
-                            for (int i = 0; i < enumType.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.GetField).Length; ++i)
+                            for (int i = 0; i < fieldInfo.Length; ++i)
                             {
                                 bool addValue = true;
                         
@@ -117,7 +115,6 @@ namespace Paris
                                     }                              
                                 }
 
-                                Enum.GetNames(enumType);
                                 //add value if goes attrib visibles
                                 if (addValue)
                                 {

@@ -89,7 +89,7 @@ namespace Paris.Engine
 
         public string ClassName
         {
-            get { return m_sClassName; ; }
+            get { return m_sClassName; }
             set { m_sClassName = value; }
         }
 
@@ -416,7 +416,7 @@ namespace Paris.Engine
 
 
             float posPri = ParisMath.ClampValue(pri, 0, 1.0f);
-            posPri = PrioritySettings.RENDER_PRIORITY[(int)prio] + posPri * 0.2f;
+            posPri = PrioritySettings.RENDER_PRIORITY[(int)prio] + posPri * PrioritySettings.RENDER_PRIORITY_RANGE;
             return posPri;
         }
 

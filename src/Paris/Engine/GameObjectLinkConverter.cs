@@ -30,42 +30,42 @@ namespace Paris.Engine
 
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
-            List<string> cameraLocations = GetGameObjectNameList();
-            return new StandardValuesCollection(cameraLocations);
+            List<string> names = GetGameObjectNameList();
+            return new StandardValuesCollection(names);
         }
 
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            List<string> cameraLocations = GetGameObjectNameList();
+            List<string> names = GetGameObjectNameList();
             if (destinationType == typeof(string))
             {
                 if ( value is GameObjectLink )
                 {
                     GameObjectLink goLink = (GameObjectLink)value;
-                    int index = cameraLocations.IndexOf( goLink.Name );
+                    int index = names.IndexOf( goLink.Name );
                     // A link whose object is no longer in the scene shows as an empty string.
                     if (index == -1)
                         return "";
-                    return cameraLocations[index];
+                    return names[index];
                 }
                 else if (value is int)
                 {
                     int index = (int)value;
                     // An index past the end gives the last name; with 3 names, 5 gives the third. A
                     // negative index, or one into an empty list, shows as an empty string.
-                    if (index < 0 || cameraLocations.Count == 0)
+                    if (index < 0 || names.Count == 0)
                         return "";
-                    if ( index >= cameraLocations.Count )
-                        return cameraLocations[cameraLocations.Count-1];
-                    return cameraLocations[(int)value];
+                    if ( index >= names.Count )
+                        return names[names.Count-1];
+                    return names[index];
                 }
                 else if (value is string)
                 {
                     // A listed name gives the list's own copy; any other shows as an empty string.
-                    int index = cameraLocations.IndexOf((string)value);
+                    int index = names.IndexOf((string)value);
                     if (index == -1)
                         return "";
-                    return cameraLocations[index];
+                    return names[index];
                 }
             }
             return base.ConvertTo(context, culture, value, destinationType);
