@@ -516,10 +516,10 @@ namespace Paris.Engine.Graphics
             color.A = 120;
             DrawBox(box, color);
 
-            box.X = (int)(Constants.GAME_SCREENSIZE.X );
-            box.Y = (int)( 0);
+            box.X = (int)Constants.GAME_SCREENSIZE.X;
+            box.Y = 0;
             box.Width = (int)ScreenSize.X - (int)Constants.GAME_SCREENSIZE.X;
-            box.Height = (int) (ScreenSize.Y);
+            box.Height = (int)ScreenSize.Y;
 
             DrawBox(box, color);
 

@@ -73,7 +73,7 @@ namespace Paris.Engine.Scene
                     vLevelSize.X = Math.Max(0, vFullLevelSize.X - vTrueScreenSize.X);
                     vLevelSize.Y = Math.Max(0, vFullLevelSize.Y - vTrueScreenSize.Y);
 
-                    vPos.X = ParisMath.ClampValue(vPos.X, -(int)iHUDShift, vLevelSize.X);
+                    vPos.X = ParisMath.ClampValue(vPos.X, -iHUDShift, vLevelSize.X);
                     vPos.Y = ParisMath.ClampValue(vPos.Y, 0, vLevelSize.Y);
                 
                     vPos.Z = 0;

@@ -450,7 +450,7 @@ namespace Paris.Engine.Scene
             else
             {
                 ContextManager context = ContextManager.Singleton();
-                Playfield = (Playfield)context.LoadContent<Playfield>(m_sPlayfieldPath);
+                Playfield = context.LoadContent<Playfield>(m_sPlayfieldPath);
             }
 
             if (gameObjectLayer != null)

@@ -312,7 +312,7 @@ namespace Paris.System.Input
                     //Do we want the ratio?
                     if (i_acceptRatio)
                     {
-                        vDirection.X = (float)vStick.X;
+                        vDirection.X = vStick.X;
                     }
                     else
                     {
@@ -324,7 +324,7 @@ namespace Paris.System.Input
                 {
                     if (i_acceptRatio)
                     {
-                        vDirection.X = (float)vStick.X;
+                        vDirection.X = vStick.X;
                     }
                     else
                     {
@@ -338,7 +338,7 @@ namespace Paris.System.Input
                     //Do we want the ratio?
                     if (i_acceptRatio)
                     {
-                        vDirection.Y = (float)vStick.Y;
+                        vDirection.Y = vStick.Y;
                     }
                     else
                     {
@@ -349,7 +349,7 @@ namespace Paris.System.Input
                 {
                     if (i_acceptRatio)
                     {
-                        vDirection.Y = (float)vStick.Y;
+                        vDirection.Y = vStick.Y;
                     }
                     else
                     {
@@ -377,7 +377,7 @@ namespace Paris.System.Input
                     //Do we want the ratio?
                     if (i_acceptRatio)
                     {
-                        vDirection.X = (float)vStick.X;
+                        vDirection.X = vStick.X;
                     }
                     else
                     {
@@ -389,7 +389,7 @@ namespace Paris.System.Input
                 {
                     if (i_acceptRatio)
                     {
-                        vDirection.X = (float)vStick.X;
+                        vDirection.X = vStick.X;
                     }
                     else
                     {
@@ -403,7 +403,7 @@ namespace Paris.System.Input
                     //Do we want the ratio?
                     if (i_acceptRatio)
                     {
-                        vDirection.Y = (float)vStick.Y;
+                        vDirection.Y = vStick.Y;
                     }
                     else
                     {
@@ -414,7 +414,7 @@ namespace Paris.System.Input
                 {
                     if (i_acceptRatio)
                     {
-                        vDirection.Y = (float)vStick.Y;
+                        vDirection.Y = vStick.Y;
                     }
                     else
                     {

@@ -291,7 +291,7 @@ namespace Paris.Engine.Graphics.Playfield
             base.Render();
 
             // Unset selects the catch-all pass described below.
-            Render((PrioritySettings.Priority)(PrioritySettings.Priority.Unset));
+            Render(PrioritySettings.Priority.Unset);
         }
 
         public void Render(PrioritySettings.Priority i_priorityToRender)

@@ -37,9 +37,7 @@ namespace Paris.Engine.Graphics.Playfield
                 // Tile id n maps to bit n-1. For example, id 3 gives 1 << 2 = 4, so it collides
                 // only when i_mask has bit 4 set. Id 0 and below never collide.
                 PlayfieldMask tileMask = (PlayfieldMask)(1 << (tileId - 1));
-                int prefIntersection = (int)(tileMask) & (int)(i_mask);
-
-                return (prefIntersection != 0);
+                return (tileMask & i_mask) != 0;
             }
 
             return false;

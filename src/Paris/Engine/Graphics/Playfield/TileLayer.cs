@@ -38,7 +38,7 @@ namespace Paris.Engine.Graphics.Playfield
                 {
                     layer = new TileLayer();
                 }
-                input.ReadRawObject<Layer>((Layer)layer);
+                input.ReadRawObject<Layer>(layer);
                 layer.TilesetWidth = input.ReadInt32();
                 layer.TileSize = input.ReadInt32();
                 layer.TileScale = input.ReadInt32();
@@ -291,9 +291,9 @@ namespace Paris.Engine.Graphics.Playfield
                 Vector2 renderArea = Renderer.Singleton.ScreenSize;
                 Vector3 camPos = global::Paris.Engine.Scene.Scene2d.Active.GameCamera.Position;
                 int startX = (int)Math.Floor((double)(camPos.X / TileScale));
-                int endX = (int)startX + (int)Math.Ceiling(renderArea.X / TileScale) + 1;
+                int endX = startX + (int)Math.Ceiling(renderArea.X / TileScale) + 1;
                 int startY = (int)Math.Floor((double)(camPos.Y / TileScale));
-                int endY = (int)startY + (int)Math.Ceiling(renderArea.Y / TileScale) + 1;
+                int endY = startY + (int)Math.Ceiling(renderArea.Y / TileScale) + 1;
 
                 RenderTiles(m_tileMap, Vector2.Zero, startX, endX, startY, endY, i_color);
             }
@@ -716,8 +716,8 @@ namespace Paris.Engine.Graphics.Playfield
             Vector2 vCoord = m_position + i_vScreenPos;
 
             Vector2 vIndices = new Vector2();
-            vIndices.X = (float)Math.Floor((float)vCoord.X / (float)TileScale);
-            vIndices.Y = (float)Math.Floor((float)vCoord.Y / (float)TileScale);
+            vIndices.X = (float)Math.Floor(vCoord.X / TileScale);
+            vIndices.Y = (float)Math.Floor(vCoord.Y / TileScale);
 
             return vIndices;
         }
