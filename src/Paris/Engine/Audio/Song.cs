@@ -37,7 +37,7 @@ namespace Paris.Engine.Audio
                 reader.ReadChars(4);
                 reader.ReadInt32();
                 reader.ReadChars(4);
-                string test2 = new string(reader.ReadChars(4));
+                reader.ReadChars(4);
 
                 Int32 sizeOfFormatChunk = reader.ReadInt32();
 
@@ -49,12 +49,12 @@ namespace Paris.Engine.Audio
                 reader.ReadInt16();
 
                 reader.ReadChars(sizeOfFormatChunk - 16);
-                string tst = new string(reader.ReadChars(4));
+                string chunkId = new string(reader.ReadChars(4));
 
-                while (tst.ToLower() != "data")
+                while (chunkId.ToLower() != "data")
                 {
                     reader.ReadChars(reader.ReadInt32());
-                    tst = new string(reader.ReadChars(4));
+                    chunkId = new string(reader.ReadChars(4));
                 }
 
                 m_iDataSize = reader.ReadInt32();

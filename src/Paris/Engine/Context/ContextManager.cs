@@ -620,8 +620,8 @@ namespace Paris.Engine.Context
 
         private void KillCurrentContext(bool i_bKillAllActive)
         {
-            int num = (i_bKillAllActive) ? m_contextInfo.Count : 1;
-            for(int cnt=0; cnt< num; cnt++)
+            int contextsToKill = (i_bKillAllActive) ? m_contextInfo.Count : 1;
+            for(int cnt=0; cnt< contextsToKill; cnt++)
             {
                 int index = m_contextInfo.Count-1;
                 m_contextInfo[index].m_context.Uninit();

@@ -54,8 +54,8 @@ namespace Paris.Engine.DialogSystem
 
         public Color TextColor
         {
-            private get { return m_vTextColor; }
-            set { m_vTextColor = value; }
+            private get { return m_cTextColor; }
+            set { m_cTextColor = value; }
         }
 
         public bool WillHaveMoreToAdd
@@ -66,14 +66,14 @@ namespace Paris.Engine.DialogSystem
 
         public Color DropShadowColor
         {
-            private get { return m_vDropShadowTextColor; }
-            set { m_vDropShadowTextColor = value; }
+            private get { return m_cDropShadowColor; }
+            set { m_cDropShadowColor = value; }
         }
 
         public Vector2 DropShadowOffset
         {
-            private get { return m_vDropShadowOffest; }
-            set { m_vDropShadowOffest = value; }
+            private get { return m_vDropShadowOffset; }
+            set { m_vDropShadowOffset = value; }
         }
 
         public bool CenterText
@@ -114,7 +114,7 @@ namespace Paris.Engine.DialogSystem
         {
             if (i_sBoxTexture != "")
             {
-                m_boxText = ContextManager.Singleton().LoadContent<Texture2D>(i_sBoxTexture);
+                m_boxTexture = ContextManager.Singleton().LoadContent<Texture2D>(i_sBoxTexture);
             }
             m_vPos = i_vBoxPos;
             m_vSize = i_vBoxSize;
@@ -441,9 +441,9 @@ namespace Paris.Engine.DialogSystem
         {
             Renderer renderer = Renderer.Singleton;
 
-            if (m_boxText != null)
+            if (m_boxTexture != null)
             {
-                renderer.DrawTexture(m_boxText, Vector2.Zero, Vector2.Zero, m_vPos + Offset, m_vSize, 0f, Vector2.Zero, SpriteEffects.None, Color.White, 1f);
+                renderer.DrawTexture(m_boxTexture, Vector2.Zero, Vector2.Zero, m_vPos + Offset, m_vSize, 0f, Vector2.Zero, SpriteEffects.None, Color.White, 1f);
             }
 
             if (IsPlaying || (!ClearOnDone && m_sDialog.Count > 0))
@@ -514,7 +514,7 @@ namespace Paris.Engine.DialogSystem
 
         private AnimatedObject2d m_moreArrowAnim = new AnimatedObject2d();
 
-        private Texture2D m_boxText;
+        private Texture2D m_boxTexture;
         private List<string> m_sDialog = new List<string>();
         private Vector2 m_vOffset = Vector2.Zero;
         private Vector2 m_vPos = Vector2.Zero;
@@ -522,9 +522,9 @@ namespace Paris.Engine.DialogSystem
         private Vector2 m_vTextOffset = Vector2.Zero;
         private Vector2 m_vLineOffset = Vector2.Zero;
         private int m_iFontType;
-        private Color m_vTextColor = Color.White;
-        private Vector2 m_vDropShadowOffest = Vector2.Zero;
-        private Color m_vDropShadowTextColor = Color.Black;
+        private Color m_cTextColor = Color.White;
+        private Vector2 m_vDropShadowOffset = Vector2.Zero;
+        private Color m_cDropShadowColor = Color.Black;
 
         private bool m_bInit = true;
         private bool m_bWaitForNext;

@@ -237,12 +237,11 @@ namespace Paris.Engine.Physic
         Boolean bCollided = false;
         Vector2 vNewCollidePoint = Vector2.Zero;
         Vector2 vTotalOffset = Vector2.Zero;
-        Int32 nRayNum = 0;
 
-        foreach (TileLayer.RayCastInfo i_rayCastInfo in m_raycastsStart)
+        foreach (TileLayer.RayCastInfo rayCastInfo in m_raycastsStart)
         {
-          Vector2 vStart = i_rayCastInfo.m_vStart + vPosOffset;
-          if (i_tileLayer.RayCast(i_rayCastInfo, out vNewCollidePoint))
+          Vector2 vStart = rayCastInfo.m_vStart + vPosOffset;
+          if (i_tileLayer.RayCast(rayCastInfo, out vNewCollidePoint))
           {
             Vector2 vDistance = vStart - vNewCollidePoint;
             if (bCollided == false ||
@@ -259,7 +258,6 @@ namespace Paris.Engine.Physic
               bCollided = true;
             }
           }
-          nRayNum++;
         }
 
         if (bCollided)

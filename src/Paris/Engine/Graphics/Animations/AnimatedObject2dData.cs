@@ -71,7 +71,7 @@ namespace Paris.Engine.Graphics.Animations
             set { m_texture = value; }
         }
 
-        public void Render(Vector2 i_vPos, int i_iCurrentAnimation, int i_iCurrentFrame, int i_iCurrentAnimationTexture, bool i_bHoritontalFlipped, bool i_bVerticalFlipped, float i_fRotation, float i_fPriority)
+        public void Render(Vector2 i_vPos, int i_iCurrentAnimation, int i_iCurrentFrame, int i_iCurrentAnimationTexture, bool i_bHorizontalFlipped, bool i_bVerticalFlipped, float i_fRotation, float i_fPriority)
         {
             if (m_texture.Count > 0)
             {
@@ -84,7 +84,7 @@ namespace Paris.Engine.Graphics.Animations
                     var vSize = new Vector2(frame.rect.Width, frame.rect.Height);
                     var vCenter = -frame.pos;
 
-                    if (i_bHoritontalFlipped)
+                    if (i_bHorizontalFlipped)
                     {
                         flip |= SpriteEffects.FlipHorizontally;
                         vCenter.X = vSize.X - vCenter.X;

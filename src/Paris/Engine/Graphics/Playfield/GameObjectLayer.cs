@@ -480,14 +480,14 @@ namespace Paris.Engine.Graphics.Playfield
             if (IsNameInUse(i_gameObject, sNewName))
             {
                 int nSuffix = 1;
-                string nNewName = string.Format("{0}_{1:000}", i_sName, nSuffix);
-                while (IsNameInUse(i_gameObject, nNewName))
+                string sSuffixedName = string.Format("{0}_{1:000}", i_sName, nSuffix);
+                while (IsNameInUse(i_gameObject, sSuffixedName))
                 {
                     nSuffix++;
-                    nNewName = string.Format("{0}_{1:000}", i_sName, nSuffix);
+                    sSuffixedName = string.Format("{0}_{1:000}", i_sName, nSuffix);
                 }
 
-                sNewName = nNewName;
+                sNewName = sSuffixedName;
             }
 
             return sNewName;
