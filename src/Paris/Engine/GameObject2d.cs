@@ -447,8 +447,7 @@ namespace Paris.Engine
         //notifies that a hit has been received. 
         public virtual bool Hit(GameObject2d i_attacker, DamageInfo i_damageInfo)
         {
-            bool hitProcessed = HitAlreadyProcessed(i_damageInfo.DamageID);
-            return !hitProcessed;
+            return !HitAlreadyProcessed(i_damageInfo.DamageID);
         }
 
         /// <summary>

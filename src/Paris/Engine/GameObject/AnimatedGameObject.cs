@@ -97,8 +97,7 @@ namespace Paris.Engine.GameObject
 
         public override Rectangle GetVisibilityZone()
         {
-            Rectangle result = Animator.GetCurrentFrameRect();
-            return result;
+            return Animator.GetCurrentFrameRect();
         }
     }
 }
