@@ -133,7 +133,7 @@ namespace Paris
             if (!Constants.USEBIGFILE)
             {
                 m_renderer.SetCursorPath("2d\\Animations\\HUD\\Cursor\\Cursor");
-                AchievementManager.Singleton.Init(278);
+                AchievementManager.Singleton.Init((int)LocID.mnuAchievementUnlocked);
             }
 
             m_renderer.LoadFonts(FontData.RENDERER_FONT_LIST);

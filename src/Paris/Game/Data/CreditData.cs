@@ -15,7 +15,7 @@ namespace Paris.Game.Data
         public struct CreditInfo
         {
             /// <summary>
-            /// Debug name.
+            /// LocID of the text shown.
             /// </summary>
             public int m_iName;
 
@@ -27,7 +27,7 @@ namespace Paris.Game.Data
             /// <summary>
             /// Creditinfo ctor
             /// </summary>
-            /// <param name="i_iName">Debug name to helps us know what showed.</param>
+            /// <param name="i_iName">LocID of the text shown.</param>
             /// <param name="i_bTitle">Determine if it's a category name or not.</param>
             public CreditInfo(int i_iName, bool i_bTitle)
             {
@@ -62,25 +62,25 @@ namespace Paris.Game.Data
         public static readonly Color CREDITS_NAME_COLOR_SHOW = new Color(115, 115, 115);
 
         /// <summary>
-        /// Credits displayed all in a row with their debug name and if it's a title or not
+        /// Credits displayed all in a row with the LocID of their text and if it's a title or not
         /// </summary>
         public static readonly CreditInfo[][] CREDITS_NAMES = 
         {
-            new CreditInfo[]{new CreditInfo(118, true), new CreditInfo(119, false)},   // "GAME DESIGN"
-            new CreditInfo[]{new CreditInfo(120, true), new CreditInfo(121, false)},   // "PRODUCER"
-            new CreditInfo[]{new CreditInfo(122, true), new CreditInfo(123, false)},   // "EXECUTIVE PRODUCER"
-            new CreditInfo[]{new CreditInfo(124, true), new CreditInfo(125, false)},       // "GAME DIRECTOR"
-            new CreditInfo[]{new CreditInfo(126, true), new CreditInfo(127, false)},       // "GAME MECHANICS PROGRAMMER"
-            new CreditInfo[]{new CreditInfo(128, true), new CreditInfo(129, false)},       // "LEVEL DESIGNERS"
-            new CreditInfo[]{new CreditInfo(130, true), new CreditInfo(131, false)},       // "PROGRAMMERS"
-            new CreditInfo[]{new CreditInfo(132, true), new CreditInfo(133, false)},       // "LEAD GRAPHIC ARTIST"
-            new CreditInfo[]{new CreditInfo(136, true)},                                   // "VOICE OVERS FREELANCE ARTISTS"
-            new CreditInfo[]{new CreditInfo(137, false), new CreditInfo(138, false)},
-            new CreditInfo[]{new CreditInfo(139, false), new CreditInfo(140, false)},
-            new CreditInfo[]{new CreditInfo(141, true), new CreditInfo(142, false)},       // "MUSIC AND SOUND DESIGN"
-            new CreditInfo[]{new CreditInfo(143, false), new CreditInfo(144, false)},
-            new CreditInfo[]{new CreditInfo(145, true)},
-            new CreditInfo[]{new CreditInfo(146, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creGameDesignGraphics, true), new CreditInfo((int)LocID.creJonathanSelrezo, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creProgramming, true), new CreditInfo((int)LocID.creQuabeLia, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creCharacterAnimation, true), new CreditInfo((int)LocID.creElviRel, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creAnimationSounds, true), new CreditInfo((int)LocID.creDrateTo, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creMusic, true), new CreditInfo((int)LocID.creMivoRia, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creBoxArt, true), new CreditInfo((int)LocID.creTorbeVan, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.crePromoArt, true), new CreditInfo((int)LocID.creZalroTec, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.crePhysicsEngine, true), new CreditInfo((int)LocID.creFarseer, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creTesters, true)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creSelmeMex, false), new CreditInfo((int)LocID.creElreVel, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creGuillaumeSelrezo, false), new CreditInfo((int)LocID.creMichaelSelrezo, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creSpecialThanks, true), new CreditInfo((int)LocID.creWelleLia, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.crePriraTec, false), new CreditInfo((int)LocID.creSylaRex, false)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creThankYou, true)},
+            new CreditInfo[]{new CreditInfo((int)LocID.creTheEnd, false)},
         };
     }
 }

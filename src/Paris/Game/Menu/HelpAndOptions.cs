@@ -7,6 +7,7 @@ using Paris.Engine.Graphics.Font;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Save;
 using Paris.Engine.Context;
+using Paris.Game.Data;
 using Paris.Game.Menu.Control;
 using Paris.System.FSM;
 using Paris.System.Input;
@@ -46,7 +47,7 @@ namespace Paris.Game.Menu
 
         private static readonly int[] HELPOPTIONS_MAIN_SELECTION = new int[]
 		{
-			246, 247, 248, 249
+			(int)LocID.mnuOptionsButtonHowToPlay, (int)LocID.mnuOptionsButtonControls, (int)LocID.mnuOptionsButtonSettings, (int)LocID.mnuOptionsButtonCredits
 		};
 
         private static readonly Vector2 HELPOPTIONS_BOX_START_POS = new Vector2(192, 86);
@@ -75,12 +76,12 @@ namespace Paris.Game.Menu
 
         private static readonly SettingsInfo[] HELPOPTIONS_SETTINGS_INFO = new SettingsInfo[]
 			{
-				new SettingsInfo(254, 48, typeof(SettingsControlTextField)), // Username
-				new SettingsInfo(259, 56, typeof(SettingsControlValue)), // Language
-				new SettingsInfo(255, 34, typeof(SettingsControlValue)), // Music
-				new SettingsInfo(256, 34, typeof(SettingsControlValue)), // SFX
-				new SettingsInfo(258, 22, typeof(SettingsControlValue)), // Vibration
-				new SettingsInfo(257, 22, typeof(SettingsControlValue)) // Fullscreen
+				new SettingsInfo((int)LocID.mnuSettingsUsername, 48, typeof(SettingsControlTextField)),
+				new SettingsInfo((int)LocID.mnuSettingsLanguage, 56, typeof(SettingsControlValue)),
+				new SettingsInfo((int)LocID.mnuSettingsMusic, 34, typeof(SettingsControlValue)),
+				new SettingsInfo((int)LocID.mnuSettingsSoundFX, 34, typeof(SettingsControlValue)),
+				new SettingsInfo((int)LocID.mnuSettingsVibration, 22, typeof(SettingsControlValue)),
+				new SettingsInfo((int)LocID.mnuSettingsFullScreen, 22, typeof(SettingsControlValue))
 			};
 
         private static readonly Vector2 HELPOPTIONS_CREDITS_POS = new Vector2(192, 99);
@@ -183,7 +184,7 @@ namespace Paris.Game.Menu
 
         void ReloadLanguage()
         {
-            m_helpOptionsTitle.AnimationSetPath = LocManager.Singleton.GetString(250);
+            m_helpOptionsTitle.AnimationSetPath = LocManager.Singleton.GetString((int)LocID.mnuOptionsTitle);
             m_helpOptionsTitle.SetPosition(HELPOPTIONS_TITLE_POS);
             m_helpOptionsTitle.Visible = false;
 
@@ -199,15 +200,15 @@ namespace Paris.Game.Menu
             m_mainSelection.Offset = HELPOPTIONS_BOX_OFFSET;
             m_mainSelection.RefreshPositioning();
 
-            m_controlsTitle.AnimationSetPath = LocManager.Singleton.GetString(260);
+            m_controlsTitle.AnimationSetPath = LocManager.Singleton.GetString((int)LocID.mnuControlsTitle);
             m_controlsTitle.SetPosition(HELPOPTIONS_CONTROLS_TITLE_POS);
             m_controlsTitle.Visible = false;
 
-            m_controllerAnim.AnimationSetPath = LocManager.Singleton.GetString(276);
+            m_controllerAnim.AnimationSetPath = LocManager.Singleton.GetString((int)LocID.mnuControlsController);
             m_controllerAnim.SetPosition(HELPOPTIONS_CONTROLLER_POS);
             m_controllerAnim.Visible = false;
 
-            m_settingsTitle.AnimationSetPath = LocManager.Singleton.GetString(252);
+            m_settingsTitle.AnimationSetPath = LocManager.Singleton.GetString((int)LocID.mnuSettingsTitle);
             m_settingsTitle.SetPosition(HELPOPTIONS_SETTINGS_TITLE_POS);
             m_settingsTitle.Visible = false;
 
@@ -248,7 +249,7 @@ namespace Paris.Game.Menu
             ((SettingsControlValue)m_settingsControl[(int)SettingsSelection.SoundFX]).SetRange(0, 101);
 
             m_iCreditPage = 0;
-            m_credits.AnimationSetPath = LocManager.Singleton.GetString(50);
+            m_credits.AnimationSetPath = LocManager.Singleton.GetString((int)LocID.aniCreditsPC);
             m_credits.SetPosition(HELPOPTIONS_CREDITS_POS);
             m_credits.Visible = false;
 

@@ -17,7 +17,7 @@ namespace Paris.Game.Menu
 {
     class LeaderboardMenu : MenuBase
     {
-         private static readonly int[] LEADERBOARD_FILTER_TEXT = { 195, 196 };
+         private static readonly int[] LEADERBOARD_FILTER_TEXT = { (int)LocID.mnuLeaderboardMyScore, (int)LocID.mnuLeaderboardOverall };
         private static readonly Vector2 LEADERBOARD_LEADERBOARD_FILTER_POS = new Vector2(150.0f, 56.0f);
         private static readonly Color LEADERBOARD_SELECTED_COLOR = new Color(0, 3, 81);
         private static readonly Color LEADERBOARD_HEADER_COLOR = new Color(255, 189, 64);
@@ -67,7 +67,7 @@ namespace Paris.Game.Menu
         private enum ArrowType { UpRanks = 0, DownRanks, LeftFilter, RightFilter, Count }
 
         public LeaderboardMenu()
-            : base(Buttons.B, LocManager.Singleton.GetString(272))
+            : base(Buttons.B, LocManager.Singleton.GetString((int)LocID.mnuRankingsBG))
         {
         }
 
@@ -215,11 +215,11 @@ namespace Paris.Game.Menu
             base.Render();
             Renderer renderer = Renderer.Singleton;
             renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_TITLE, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].Name, Color.White, Renderer.Alignement.Centered);
-            renderer.DrawText(0, LEADERBOARD_LEADERBOARD_FILTER_POS, LocManager.Singleton.GetString(198) + ": " + LocManager.Singleton.GetString(LEADERBOARD_FILTER_TEXT[(int)LeaderboardManagerBase.Singleton.CurrentFilter]), LEADERBOARD_HEADER_COLOR);
+            renderer.DrawText(0, LEADERBOARD_LEADERBOARD_FILTER_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardFilter) + ": " + LocManager.Singleton.GetString(LEADERBOARD_FILTER_TEXT[(int)LeaderboardManagerBase.Singleton.CurrentFilter]), LEADERBOARD_HEADER_COLOR);
 
-            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_RANK_POS, LocManager.Singleton.GetString(199), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Centered);
-            renderer.DrawText(0, LEADERBOARD_LEADERBOARD_HEADER_GAMERTAG_POS, LocManager.Singleton.GetString(200), LEADERBOARD_HEADER_COLOR);
-            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_SCORE_POS, LocManager.Singleton.GetString(201), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Right);
+            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_RANK_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardRank), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Centered);
+            renderer.DrawText(0, LEADERBOARD_LEADERBOARD_HEADER_GAMERTAG_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardGamertag), LEADERBOARD_HEADER_COLOR);
+            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_SCORE_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardScore), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Right);
 
             for (int i = 0; i < m_arrow.Count; i++)
             {
@@ -230,7 +230,7 @@ namespace Paris.Game.Menu
             {
                 LeaderboardManagerBase leaderboardManager = LeaderboardManagerBase.Singleton;
                 renderer.DrawTexture(m_filterButton, Vector2.Zero, Vector2.Zero, LEADERBOARD_FILTER_BUTTON_POS, Vector2.Zero, Color.White);
-                renderer.DrawText(1, m_vFilterTextPos, LocManager.Singleton.GetString(198));
+                renderer.DrawText(1, m_vFilterTextPos, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardFilter));
 
                 if (!leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].Refreshing)
                 {
@@ -262,7 +262,7 @@ namespace Paris.Game.Menu
             }
             else
             {
-                renderer.DrawText(LEADERBOARD_HIGHSCORE_START_POS + LEADERBOARD_HIGHSCORE_GAMERTAG_OFFSET, LocManager.Singleton.GetString(202), Color.White);
+                renderer.DrawText(LEADERBOARD_HIGHSCORE_START_POS + LEADERBOARD_HIGHSCORE_GAMERTAG_OFFSET, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardRefreshing), Color.White);
             }
         }
 

@@ -7,6 +7,7 @@ using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Font;
 using Paris.Engine.System;
 using Paris.Engine.System.Leaderboards;
+using Paris.Game.Data;
 using Paris.Game.Menu.Control;
 using Paris.System.FSM;
 using Paris.Engine.System.Localisation;
@@ -33,7 +34,7 @@ namespace Paris.Game.Menu
 		private static readonly Vector2 MAINMENU_SELECTION_START_POS	= new Vector2(192.0f, 76.0f);
 		private static readonly Vector2 MAINMENU_SELECTION_OFFSET		= new Vector2(0.0f, 21.0f);
 		private const string MAINMENU_CURSOR							= "2d\\Animations\\Menus\\Cursor\\Cursor";
-		private static readonly int[] MAINMENU_DIFFICULTY_LEVELS = new int[] { 242, 243, 244 };
+		private static readonly int[] MAINMENU_DIFFICULTY_LEVELS = new int[] { (int)LocID.mnuDifficultyEasy, (int)LocID.mnuDifficultyNormal, (int)LocID.mnuDifficultyHard };
 		private const int MAINMENU_DIFFICULTY_WIDTH = 54;
 
 		private struct LayerInfo
@@ -61,12 +62,12 @@ namespace Paris.Game.Menu
 
 		private static readonly int[] MAINMENU_SELECTION = new int[] 
 		{
-			240,	// SEL_ContinueMission
-			238,	// SEL_NewMission
-			239,	// SEL_Rankings
-			241,	// SEL_Options
-			245,	// SEL_BuyGame
-			237		// SEL_Exit
+			(int)LocID.mnuMainButtonResume,
+			(int)LocID.mnuMainButtonNewQuest,
+			(int)LocID.mnuMainButtonRankings,
+			(int)LocID.mnuMainButtonHelpOptions,
+			(int)LocID.mnuMainButtonUnlockGame,
+			(int)LocID.mnuMainButtonExit
 		};
 
 		enum MenuSelection	// MUST be the same order as MAINMENU_SELECTION
@@ -148,7 +149,7 @@ namespace Paris.Game.Menu
 			m_mainMenuSelectionControl.CursorAnim		= MAINMENU_CURSOR;
 
 			m_difficultyAnim.Init();
-			m_difficultyAnim.AnimationSetPath = LocManager.Singleton.GetString(273);	// Difficulty : _Difficulty
+			m_difficultyAnim.AnimationSetPath = LocManager.Singleton.GetString((int)LocID.mnuDifficultyTitle);
 			m_difficultyAnim.SetPosition(MAINMENU_SELECTION_START_POS);
 			m_difficultyAnim.Visible = false;
 			m_difficultySetting.Init("", MAINMENU_SELECTION_START_POS + MAINMENU_SELECTION_OFFSET, MAINMENU_DIFFICULTY_WIDTH);
@@ -233,7 +234,7 @@ namespace Paris.Game.Menu
 
 					case MenuSelection.NewQuest:
 						if (SaveSystemBase.Singleton.LoadedSave(GameInfo.Singleton.Players[0].m_controller.GetPlayerIndex()))
-							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString(46), PopupType.OkBack, OverwriteSave);
+							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString((int)LocID.errOverwriteSave), PopupType.OkBack, OverwriteSave);
 						else
 						{
 							m_fsm.ChangeState(StateHideMainMenu);
@@ -294,9 +295,9 @@ namespace Paris.Game.Menu
 				int font = (int)FontData.FontType.FontType_Menu;
 				
 				if (InputManager.Singleton.HasPluggedInController())
-					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString(42), Color.White, Renderer.Alignement.Centered);
+					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString((int)LocID.mnuPressStart), Color.White, Renderer.Alignement.Centered);
 				else
-					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString(43), Color.White, Renderer.Alignement.Centered);
+					renderer.DrawTextAligned(font, MAINMENU_PRESSSTART_POS, LocManager.Singleton.GetString((int)LocID.mnuPressEnter), Color.White, Renderer.Alignement.Centered);
 			}
 
 			m_mainMenuSelectionControl.Render();
@@ -500,7 +501,7 @@ namespace Paris.Game.Menu
 					if (SaveSystemBase.Singleton.Ready)
 					{
 						if (SaveSystemBase.Singleton.PlayerWontSave)
-							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString(45), PopupType.OkBack, NoSaveConfirm);
+							ContextManager.Singleton().Popup.Show(LocManager.Singleton.GetString((int)LocID.errPlayWithoutSave), PopupType.OkBack, NoSaveConfirm);
 						else
 							m_fsm.ChangeState(StateSlideToMainMenu);
 					}

@@ -9,6 +9,7 @@ using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Save;
 using Paris.Game.Controller;
+using Paris.Game.Data;
 using Paris.System.FSM;
 using Paris.System.Input;
 using Paris.System.Utilities;
@@ -151,7 +152,7 @@ namespace Paris.Game.Menu
                     renderer.DrawTexture(m_keyJTxt, Vector2.Zero, Vector2.Zero, MENUBASE_BUTTON_A_POS, Vector2.Zero, Color.White);
                     textPos.X += m_keyJTxt.Width;                    
                 }
-                renderer.DrawText((int)FontData.FontType.FontType_Game, MENUBASE_BUTTON_A_POS + textPos, LocManager.Singleton.GetString(40));
+                renderer.DrawText((int)FontData.FontType.FontType_Game, MENUBASE_BUTTON_A_POS + textPos, LocManager.Singleton.GetString((int)LocID.mnuConfirm));
             }
 
             if((m_bActiveButtons & Buttons.B) == Buttons.B)
@@ -167,7 +168,7 @@ namespace Paris.Game.Menu
                     renderer.DrawTexture(m_keyKTxt, Vector2.Zero, Vector2.Zero, MENUBASE_BUTTON_B_POS, Vector2.Zero, Color.White);
                     textPos.X += m_keyKTxt.Width;
                 }
-                renderer.DrawText((int)FontData.FontType.FontType_Game, MENUBASE_BUTTON_B_POS + textPos, LocManager.Singleton.GetString(41));
+                renderer.DrawText((int)FontData.FontType.FontType_Game, MENUBASE_BUTTON_B_POS + textPos, LocManager.Singleton.GetString((int)LocID.mnuBack));
             }
         }
 
