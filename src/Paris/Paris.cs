@@ -110,14 +110,14 @@ namespace Paris
 
         private void Init()
         {
-            Helpers.PROJECT_NAME = "WWMD";
+            Helpers.PROJECT_NAME = GameConstants.PROJECT_NAME;
 
 
-            SaveSystemBase.Singleton.Init("Acme Studio", "WWMD", "GameSave.sav");
+            SaveSystemBase.Singleton.Init("Acme Studio", GameConstants.PROJECT_NAME, GameConstants.SAVE_FILENAME);
 
             m_contextManager.GlobalContentManager = m_content;
             m_contextManager.Init();
-            m_contextManager.Popup.FontType = 1;
+            m_contextManager.Popup.FontType = (int)FontData.FontType.FontType_Menu;
 
             LocManager.Singleton.Init(LocData.LANGUAGES);
 
@@ -132,7 +132,7 @@ namespace Paris
 
             if (!Constants.USEBIGFILE)
             {
-                m_renderer.SetCursorPath("2d\\Animations\\HUD\\Cursor\\Cursor");
+                m_renderer.SetCursorPath(GameConstants.GAME_CURSOR);
                 AchievementManager.Singleton.Init((int)LocID.mnuAchievementUnlocked);
             }
 
@@ -140,7 +140,7 @@ namespace Paris
 
             ParisMath.Randomize((int)DateTime.Now.Ticks);
 
-            m_contextManager.SwitchToContext("Paris.Game.Menu.LogoScreen");
+            m_contextManager.SwitchToContext(GameConstants.PROJECT_ENTRY);
             InitLeaderboards();
             m_bInitialized = true;
         }

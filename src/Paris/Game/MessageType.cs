@@ -1,8 +1,7 @@
 namespace Paris.Game
 {
     /// <summary>
-    /// Messages the actors exchange. A Trigger sends message 0 to the actors in its zone, so Win
-    /// must stay first.
+    /// Messages the actors exchange. A Trigger sends Win to the actors in its zone.
     /// </summary>
     public enum MessageType
     {

@@ -192,7 +192,7 @@ namespace Paris.Game.Actor
             {
                 case FSM.StateStep.SS_Constructor:
                     BodyComponent.Enabled = false;
-                    GameInfo.Singleton.ChoppyBatteryLevel = CHOPPIE_SPEED;
+                    GameInfo.Singleton.ChoppyBatteryLevel = GameInfo.GAMEINFO_FULL_BATTERY;
                     break;
                 case FSM.StateStep.SS_Tick:
                     break;

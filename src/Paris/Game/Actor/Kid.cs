@@ -208,7 +208,7 @@ namespace Paris.Game.Actor
 
         private float GetAntennaRange()
         {
-            return KID_CONTROLLER_MAX_RANGE * ( GameInfo.Singleton.RemoteBatteryLevel / 100.0f );
+            return KID_CONTROLLER_MAX_RANGE * ( GameInfo.Singleton.RemoteBatteryLevel / GameInfo.GAMEINFO_FULL_BATTERY );
         }
 
         private void UpdateMovement()

@@ -91,7 +91,7 @@ namespace Paris.Game.Actor
                 Scene2d.Active.DialogBox.Play( "Thanks Choppy! You're the greatest!", 5f );
             }
 
-            GameInfo.Singleton.RemoteBatteryLevel = 100.0f;
+            GameInfo.Singleton.RemoteBatteryLevel = GameInfo.GAMEINFO_FULL_BATTERY;
             m_fsm.ChangeState( new FSM.State( StatePickedUp ) );
         }
 

@@ -56,12 +56,12 @@ namespace Paris.Game.Menu
         public override void Render()
         {
             base.Render();
-            Renderer.Singleton.DrawTextAligned( 0, CREDITS_TITLE_POS, "CREDITS", new Color( 176, 39, 32 ), Renderer.Alignement.Centered );
+            Renderer.Singleton.DrawTextAligned( (int)FontData.FontType.FontType_Game, CREDITS_TITLE_POS, "CREDITS", new Color( 176, 39, 32 ), Renderer.Alignement.Centered );
 
             Vector2 l_vPos = CREDITS_START_POS;
             foreach( CreditLineInfo l_line in CREDITS_NAMES )
             {
-                Renderer.Singleton.DrawTextAligned( 0, l_vPos, l_line.m_name, l_line.m_color, Renderer.Alignement.Centered );
+                Renderer.Singleton.DrawTextAligned( (int)FontData.FontType.FontType_Game, l_vPos, l_line.m_name, l_line.m_color, Renderer.Alignement.Centered );
                 l_vPos += CREDITS_POS_OFFSET;
             }
         }

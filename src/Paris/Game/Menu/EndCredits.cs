@@ -97,7 +97,7 @@ namespace Paris.Game.Menu
             "Menu\\Credits\\4_summer"
         };
 
-        public EndCredits() : base(0, "")
+        public EndCredits() : base(Buttons.None, "")
         {
             ContextManager.Singleton().QuickSetDrapePos(0);
         }
@@ -228,7 +228,7 @@ namespace Paris.Game.Menu
                             }
                         }
 
-                        pGRP.DrawTextAligned(0,
+                        pGRP.DrawTextAligned((int)FontData.FontType.FontType_Game,
                                              vPos,
                                              global::Paris.Engine.System.Localisation.LocManager.Singleton.GetString(CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_iName),
                                              pCol,

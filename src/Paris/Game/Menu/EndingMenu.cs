@@ -9,7 +9,7 @@ namespace Paris.Game.Menu
     {
 
         public EndingMenu()
-            :base(0, "Menu\\Ending\\Ending")
+            :base(Buttons.None, "Menu\\Ending\\Ending")
         {
         }
 

@@ -213,13 +213,13 @@ namespace Paris.Game.Menu
             m_settingsTitle.Visible = false;
 
             Vector2 settingPosition = HELPOPTIONS_SETTINGS_POS;
-            GameFontInfo font = (GameFontInfo)Renderer.Singleton.Fontmanager.GetFontInfo(2);
+            GameFontInfo font = (GameFontInfo)Renderer.Singleton.Fontmanager.GetFontInfo((int)FontData.FontType.FontType_Options);
             for (int i = 0; i < (int)SettingsSelection.Count; ++i)
             {
                 m_settingsControl[i] = (SettingsControl)Activator.CreateInstance(HELPOPTIONS_SETTINGS_INFO[i].ControlType);
                 m_settingsControl[i].Init(LocManager.Singleton.GetString(HELPOPTIONS_SETTINGS_INFO[i].AnimPath), settingPosition, HELPOPTIONS_SETTINGS_INFO[i].OptionWidth);
                 m_settingsControl[i].Visible = false;
-                m_settingsControl[i].FontType = 2;
+                m_settingsControl[i].FontType = (int)FontData.FontType.FontType_Options;
                 m_settingsControl[i].TextOffsetY = font.Font.Baseline - 2;
                 settingPosition.Y += HELPOPTIONS_SETTINGS_OFFSET_Y;
             }
@@ -554,7 +554,7 @@ namespace Paris.Game.Menu
                     break;
                 case FSM.StateStep.SS_Constructor:
                     m_page.CurrentAnimation = 0;
-                    ActiveButtons = (Buttons)0;
+                    ActiveButtons = Buttons.None;
                     break;
                 case FSM.StateStep.SS_Tick:
                     m_page.Tick(i_gameTime);

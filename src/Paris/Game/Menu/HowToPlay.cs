@@ -23,7 +23,7 @@ namespace Paris.Game.Menu
         {
             base.Init();
 
-            bool isController = ((int)m_controller.GetControllerType() >= 0 && (int)m_controller.GetControllerType() <= 3);
+            bool isController = (m_controller.GetControllerType() >= InputManager.InputType.IT_Controller1 && m_controller.GetControllerType() <= InputManager.InputType.IT_Controller4);
         
             m_slides = new Texture2D[HOWTOPLAY_SLIDES_CONTROLLER.Length];
             for (int i = 0; i < HOWTOPLAY_SLIDES_CONTROLLER.Length; i++)

@@ -165,7 +165,7 @@ namespace Paris.Game.Menu
                 // Fetch the next page
                 if (leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].HasNextPage)
                 {
-                    m_requestedBaseRank = leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank + 50;
+                    m_requestedBaseRank = leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank + LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE;
                     m_fsm.ChangeState(new FSM.State(StateTurnPage));
                 }
             }
@@ -196,7 +196,7 @@ namespace Paris.Game.Menu
                 // Fetch the previous page
                 if (leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].HasPreviousPage)
                 {
-                    m_requestedBaseRank = leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank - 50;
+                    m_requestedBaseRank = leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank - LeaderboardManagerBase.LEADERBOARDMANAGER_NB_RANKS_TO_RETRIEVE;
                     m_fsm.ChangeState(new FSM.State(StateTurnPage));
                 }
             }
@@ -214,12 +214,12 @@ namespace Paris.Game.Menu
         {
             base.Render();
             Renderer renderer = Renderer.Singleton;
-            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_TITLE, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].Name, Color.White, Renderer.Alignement.Centered);
-            renderer.DrawText(0, LEADERBOARD_LEADERBOARD_FILTER_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardFilter) + ": " + LocManager.Singleton.GetString(LEADERBOARD_FILTER_TEXT[(int)LeaderboardManagerBase.Singleton.CurrentFilter]), LEADERBOARD_HEADER_COLOR);
+            renderer.DrawTextAligned((int)FontData.FontType.FontType_Game, LEADERBOARD_LEADERBOARD_TITLE, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].Name, Color.White, Renderer.Alignement.Centered);
+            renderer.DrawText((int)FontData.FontType.FontType_Game, LEADERBOARD_LEADERBOARD_FILTER_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardFilter) + ": " + LocManager.Singleton.GetString(LEADERBOARD_FILTER_TEXT[(int)LeaderboardManagerBase.Singleton.CurrentFilter]), LEADERBOARD_HEADER_COLOR);
 
-            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_RANK_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardRank), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Centered);
-            renderer.DrawText(0, LEADERBOARD_LEADERBOARD_HEADER_GAMERTAG_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardGamertag), LEADERBOARD_HEADER_COLOR);
-            renderer.DrawTextAligned(0, LEADERBOARD_LEADERBOARD_HEADER_SCORE_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardScore), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Right);
+            renderer.DrawTextAligned((int)FontData.FontType.FontType_Game, LEADERBOARD_LEADERBOARD_HEADER_RANK_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardRank), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Centered);
+            renderer.DrawText((int)FontData.FontType.FontType_Game, LEADERBOARD_LEADERBOARD_HEADER_GAMERTAG_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardGamertag), LEADERBOARD_HEADER_COLOR);
+            renderer.DrawTextAligned((int)FontData.FontType.FontType_Game, LEADERBOARD_LEADERBOARD_HEADER_SCORE_POS, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardScore), LEADERBOARD_HEADER_COLOR, Renderer.Alignement.Right);
 
             for (int i = 0; i < m_arrow.Count; i++)
             {
@@ -230,7 +230,7 @@ namespace Paris.Game.Menu
             {
                 LeaderboardManagerBase leaderboardManager = LeaderboardManagerBase.Singleton;
                 renderer.DrawTexture(m_filterButton, Vector2.Zero, Vector2.Zero, LEADERBOARD_FILTER_BUTTON_POS, Vector2.Zero, Color.White);
-                renderer.DrawText(1, m_vFilterTextPos, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardFilter));
+                renderer.DrawText((int)FontData.FontType.FontType_Menu, m_vFilterTextPos, LocManager.Singleton.GetString((int)LocID.mnuLeaderboardFilter));
 
                 if (!leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].Refreshing)
                 {
@@ -247,15 +247,15 @@ namespace Paris.Game.Menu
 
                         if (LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_iRank >= 0)
                         {
-                            renderer.DrawTextAligned(0, pos, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_iRank.ToString(), colorScore, Renderer.Alignement.Centered);
+                            renderer.DrawTextAligned((int)FontData.FontType.FontType_Game, pos, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_iRank.ToString(), colorScore, Renderer.Alignement.Centered);
                         }
                         else
                         {
-                            renderer.DrawTextAligned(0, pos, (leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank + i + 1).ToString(), colorScore, Renderer.Alignement.Centered);
+                            renderer.DrawTextAligned((int)FontData.FontType.FontType_Game, pos, (leaderboardManager.Leaderboards[(int)m_showingLeaderBoard].FetchedBaseRank + i + 1).ToString(), colorScore, Renderer.Alignement.Centered);
                         }
 
-                        renderer.DrawText(0, pos + LEADERBOARD_HIGHSCORE_GAMERTAG_OFFSET, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_sName, colorScore);
-                        renderer.DrawTextAligned(0, pos + LEADERBOARD_HIGHSCORE_SCORE_OFFSET, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_value.ToString(), colorScore, Renderer.Alignement.Right);
+                        renderer.DrawText((int)FontData.FontType.FontType_Game, pos + LEADERBOARD_HIGHSCORE_GAMERTAG_OFFSET, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_sName, colorScore);
+                        renderer.DrawTextAligned((int)FontData.FontType.FontType_Game, pos + LEADERBOARD_HIGHSCORE_SCORE_OFFSET, LeaderboardManagerBase.Singleton.Leaderboards[(int)m_showingLeaderBoard].HighScores[i].m_value.ToString(), colorScore, Renderer.Alignement.Right);
                         pos += LEADERBOARD_HIGHSCORE_OFFSET;
                     }
                 }

@@ -35,7 +35,7 @@ namespace Paris.Game.Menu
 		private AnimatedObject2d m_loadingAnim = new AnimatedObject2d();
 
 		public LoadingScreen()
-			: base((MenuBase.Buttons)0, "")
+			: base(Buttons.None, "")
 		{
 		}
 
@@ -94,7 +94,7 @@ namespace Paris.Game.Menu
 
 			// DRAW LOADING MESSAGE
 			m_loadingAnim.Render();
-			Renderer.Singleton.DrawText(0, LOADINGSCREEN_LOADING_TEXT_POS, LocManager.Singleton.GetString((int)LocID.mnuLoading), Color.White);
+			Renderer.Singleton.DrawText((int)FontData.FontType.FontType_Game, LOADINGSCREEN_LOADING_TEXT_POS, LocManager.Singleton.GetString((int)LocID.mnuLoading), Color.White);
 		}
 
 		public static void StartLoad()

@@ -13,6 +13,7 @@ using Paris.System.Input;
 using Paris.System.Utilities;
 using Paris.Engine.System;
 using Paris.Game.Controller;
+using Paris.Game.Data;
 using Paris.Engine.Save;
 using Paris.Engine;
 
@@ -40,7 +41,7 @@ namespace Paris.Game.Menu
         private static readonly Vector2  TITLESCREEN_COPY_LINE2_POS = new Vector2(192, 198);
         
         public TitleScreen()
-            :base(0, "" /* no shared background */)
+            :base(Buttons.None, "" /* no shared background */)
         {
 
         }
@@ -63,7 +64,7 @@ namespace Paris.Game.Menu
             m_title.Tick(i_gameTime);
             if (m_title.CurrentFrameID == TITLESCREEN_FRAME_TO_PLAY_SND && m_title.JustChangedFrames)
             {
-                AudioManager.Singleton.PlaySound(6);
+                AudioManager.Singleton.PlaySound((int)SFXHeader.SoundType.Title);
             }
 
             if (m_bRequestStart)

@@ -1,7 +1,7 @@
 /*
  * Defines an invisible rectangular zone that a level places. Init builds a trigger-type rigid body
  * from the zone, and each contact passed to OnCollision queues the touching actor. The next Tick
- * sends each queued actor message 0 and empties the queue. Reset re-arms the body and drops
+ * sends each queued actor Win and empties the queue. Reset re-arms the body and drops
  * pending actors, and Uninit destroys the body. In the editor, a selected trigger draws its zone
  * as a red rectangle.
  */
@@ -110,7 +110,7 @@ namespace Paris.Game.Trigger
         {
             foreach( GameObject2d goActor in m_actorsToTrigger)
             {
-                SendMessage( goActor, 0, null );
+                SendMessage( goActor, (int)MessageType.Win, null );
             }
             // Clear comes after the loop because a List can't be changed while foreach walks it.
             m_actorsToTrigger.Clear();

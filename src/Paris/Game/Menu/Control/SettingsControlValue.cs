@@ -117,7 +117,7 @@ namespace Paris.Game.Menu.Control
 
             Vector2 vPos = i_vPos;
             if (i_sLabelPath != "")
-                vPos.X = vPos.X + 135f;
+                vPos.X = vPos.X + SETTINGSCONTROL_SETTINGS_INFO_OFFSET_X;
             
             vPos.X = vPos.X - (i_Width / 2);
             m_leftArrow.AnimationSetPath = SETTINGSCONTROL_SETTINGS_ARROWLEFT;
@@ -125,7 +125,7 @@ namespace Paris.Game.Menu.Control
 
             vPos = i_vPos;
             if (i_sLabelPath != "")
-                vPos.X = vPos.X + 135f;
+                vPos.X = vPos.X + SETTINGSCONTROL_SETTINGS_INFO_OFFSET_X;
             vPos.X = vPos.X + ((i_Width / 2) + 1); 
             m_rightArrow.AnimationSetPath = SETTINGSCONTROL_SETTINGS_ARROWRIGHT;
             m_rightArrow.SetPosition(vPos);
@@ -222,7 +222,7 @@ namespace Paris.Game.Menu.Control
                 Vector2 vDrawPos = m_label.Position2D;
                 if(m_label.AnimationSetPath != "")
                 {
-                    vDrawPos.X = vDrawPos.X + 135f;                    
+                    vDrawPos.X = vDrawPos.X + SETTINGSCONTROL_SETTINGS_INFO_OFFSET_X;                    
                 }
                 if (CurrentAnimation != 0 && CurrentAnimation != 1)
                 {
