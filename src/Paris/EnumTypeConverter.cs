@@ -7,7 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
-using global::System.ComponentModel;
+using System.ComponentModel;
 using System.Reflection;
 using Paris.Damage;
 

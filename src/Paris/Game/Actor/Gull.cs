@@ -1,17 +1,18 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using global::Paris.Engine.Context;
-using global::Paris.Engine.GameObject;
-using global::Paris.Engine.Graphics.Animations;
-using global::Paris.System.Helper;
-using global::Paris.Engine;
-using global::Paris.Engine.Messaging;
-using global::Paris.Engine.Physic;
+using Paris.Engine.Context;
+using Paris.Engine.GameObject;
+using Paris.Engine.Graphics.Animations;
+using Paris.System.Helper;
+using Paris.Engine;
+using Paris.Engine.Messaging;
+using Paris.Engine.Physic;
 using Paris.Game.Actor.Projectiles;
+using Paris.System.FSM;
 
 namespace Paris.Game.Actor
 {
-    public class Gull:global::Paris.Engine.Actor2d
+    public class Gull:Actor2d
     {
         private static readonly Vector3 GULL_GRAVITY_MAX = new Vector3(0, 150, 0);
         private static readonly Vector3 GULL_GRAVITY = new Vector3(0, 60, 0);
@@ -26,10 +27,10 @@ namespace Paris.Game.Actor
             Animator.VerticalFlipped = false;
             m_bDead = false;
 
-            m_fsm.SetState(new System.FSM.FSM.State(StateIdle));
+            m_fsm.SetState(new FSM.State(StateIdle));
         }
 
-        public override void ProcessMessage(global::Paris.Engine.ParisObject i_sender, int i_messageType, global::Paris.Engine.Messaging.MessageExtraInfo i_param)
+        public override void ProcessMessage(ParisObject i_sender, int i_messageType, MessageExtraInfo i_param)
         {
             base.ProcessMessage(i_sender, i_messageType, i_param);
             switch ((MessageType)i_messageType)
@@ -37,7 +38,7 @@ namespace Paris.Game.Actor
                 case MessageType.Die:
                     if (!m_bDead)
                     {
-                        m_fsm.ChangeState(new global::Paris.System.FSM.FSM.State(StateDie));
+                        m_fsm.ChangeState(new FSM.State(StateDie));
                     }
                 break;
             }
@@ -54,11 +55,11 @@ namespace Paris.Game.Actor
         
         //-------------
         // States
-        public void StateIdle(System.FSM.FSM.StateStep i_stateStep, GameTime i_gameTime)
+        public void StateIdle(FSM.StateStep i_stateStep, GameTime i_gameTime)
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.SS_Constructor:
+                case FSM.StateStep.SS_Constructor:
                     Animator.CurrentAnimation = 0;
                     Animator.Paused = false;
                     Animator.HorizontalFlipped = true;
@@ -69,20 +70,20 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case System.FSM.FSM.StateStep.SS_Tick:
+                case FSM.StateStep.SS_Tick:
                     if (IsVisibleOnScreen())
                     {
-                        m_fsm.ChangeState(new global::Paris.System.FSM.FSM.State(StateFly));
+                        m_fsm.ChangeState(new FSM.State(StateFly));
                     }
                     break;
             }
         }
 
-        public void StateFly(System.FSM.FSM.StateStep i_stateStep, GameTime i_gameTime)
+        public void StateFly(FSM.StateStep i_stateStep, GameTime i_gameTime)
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.SS_Constructor:
+                case FSM.StateStep.SS_Constructor:
                     BodyComponent.Displacement.MaxSpeed = new Vector3(GULL_SPEED, 0, 0);
                     BodyComponent.Displacement.Speed = new Vector3(GULL_SPEED, 0, 0);
                     BodyComponent.Enabled = true;
@@ -90,11 +91,11 @@ namespace Paris.Game.Actor
             }
         }
         
-        public void StateDie(System.FSM.FSM.StateStep i_stateStep, GameTime i_gameTime)
+        public void StateDie(FSM.StateStep i_stateStep, GameTime i_gameTime)
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.SS_Constructor:
+                case FSM.StateStep.SS_Constructor:
                     BodyComponent.Displacement.Speed = Vector3.Zero;
                     BodyComponent.Displacement.MaxSpeed = GULL_GRAVITY_MAX;
                     BodyComponent.Displacement.Acceleration = GULL_GRAVITY;

@@ -9,14 +9,14 @@
 #region Using Statements
 using Microsoft.Xna.Framework.Graphics;
 
-using global::Paris.System.Input;
-using global::Paris.Engine.Graphics;
-using global::Paris.Engine.System.Localisation;
-using global::Paris.System.FSM;
-using global::Paris.Engine.Graphics.Animations;
+using Paris.System.Input;
+using Paris.Engine.Graphics;
+using Paris.Engine.System.Localisation;
+using Paris.System.FSM;
+using Paris.Engine.Graphics.Animations;
 using Microsoft.Xna.Framework;
-using global::Paris.Engine.Audio;
-using global::Paris.Engine.Context;
+using Paris.Engine.Audio;
+using Paris.Engine.Context;
 using Paris.Game.Data;
 #endregion
 
@@ -230,7 +230,7 @@ namespace Paris.Game.Menu
 
                         pGRP.DrawTextAligned((int)FontData.FontType.FontType_Game,
                                              vPos,
-                                             global::Paris.Engine.System.Localisation.LocManager.Singleton.GetString(CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_iName),
+                                             LocManager.Singleton.GetString(CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_iName),
                                              pCol,
                                              Renderer.Alignement.Centered);
 

@@ -110,7 +110,7 @@ namespace Paris.Game.Menu
         {
             base.Cancel();
 
-            ContextManager.Singleton().SwitchToContext(typeof(global::Paris.Game.Menu.HelpAndOptions).AssemblyQualifiedName, 1, Color.Black);
+            ContextManager.Singleton().SwitchToContext(typeof(HelpAndOptions).AssemblyQualifiedName, 1, Color.Black);
 		}
 
         protected override void PressedLeft()

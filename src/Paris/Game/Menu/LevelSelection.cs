@@ -2,19 +2,19 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using global::Paris.System.FSM;
-using global::Paris.Engine;
-using global::Paris.Engine.Context;
-using global::Paris.System.Input;
-using global::Paris.Engine.Graphics;
-using global::Paris.Engine.System.Localisation;
-using global::Paris.System.Helper;
+using Paris.System.FSM;
+using Paris.Engine;
+using Paris.Engine.Context;
+using Paris.System.Input;
+using Paris.Engine.Graphics;
+using Paris.Engine.System.Localisation;
+using Paris.System.Helper;
 using Paris.Game.Controller;
 using Paris.Game.Actor;
 using Paris.Game.Menu.Control;
-using global::Paris.Engine.Graphics.Animations;
+using Paris.Engine.Graphics.Animations;
 using Paris.Game.Effects;
-using global::Paris.Engine.Save;
+using Paris.Engine.Save;
 
 namespace Paris.Game.Menu
 {
@@ -51,8 +51,8 @@ namespace Paris.Game.Menu
                      
             switch(GameInfo.Singleton.Players[0].m_inputType)
             {
-                case global::Paris.System.Input.InputManager.InputType.IT_Keyboard:
-                case global::Paris.System.Input.InputManager.InputType.IT_Mouse:
+                case InputManager.InputType.IT_Keyboard:
+                case InputManager.InputType.IT_Mouse:
                     //do mouse
                     if(InputManager.Singleton.IsMouseLeftJustClicked())
                         m_iSelection = m_dirStructure.GetSelection(m_levelSelectionPos);

@@ -1,21 +1,21 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using global::Paris.Engine;
-using global::Paris.Engine.Context;
-using global::Paris.Engine.GameObject;
-using global::Paris.Engine.Graphics.Animations;
-using global::Paris.System.Helper;
-using global::Paris.Engine.Physic;
+using Paris.Engine;
+using Paris.Engine.Context;
+using Paris.Engine.GameObject;
+using Paris.Engine.Graphics.Animations;
+using Paris.System.Helper;
+using Paris.Engine.Physic;
 using nkast.Aether.Physics2D.Dynamics;
 using nkast.Aether.Physics2D.Collision.Shapes;
-using global::Paris.System.FSM;
+using Paris.System.FSM;
 using System;
 using Paris;
 using System.ComponentModel;
 
 namespace Paris.Game.Actor.Projectiles
 {
-	public class Projectile : global::Paris.Engine.Actor2d
+	public class Projectile : Actor2d
 	{
 		public Projectile()
 		{
@@ -88,7 +88,7 @@ namespace Paris.Game.Actor.Projectiles
             m_bPlayedHitSfx = false;
 
             // Set default state
-            m_fsm.SetState(new System.FSM.FSM.State(StateIdle));
+            m_fsm.SetState(new FSM.State(StateIdle));
         }
 
         public override void Render()
@@ -103,7 +103,7 @@ namespace Paris.Game.Actor.Projectiles
         public override void PostCollision(RigidBody i_contact)
         {
 			base.PostCollision(i_contact);
-            m_fsm.ChangeState(new global::Paris.System.FSM.FSM.State(StateDead));
+            m_fsm.ChangeState(new FSM.State(StateDead));
 		}
 
         public void SetFriendly(bool i_bFriendly)
@@ -127,16 +127,16 @@ namespace Paris.Game.Actor.Projectiles
 
         //--------
         // States
-        public virtual void StateIdle(System.FSM.FSM.StateStep i_stateStep, GameTime i_gameTime)
+        public virtual void StateIdle(FSM.StateStep i_stateStep, GameTime i_gameTime)
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.SS_Constructor:
+                case FSM.StateStep.SS_Constructor:
                     Active = true;
                     Animator.CurrentAnimation = 1;
                     break;
 
-                case System.FSM.FSM.StateStep.SS_Tick:
+                case FSM.StateStep.SS_Tick:
                     Position2D += m_vDirection * m_fSpeed * (float)i_gameTime.ElapsedGameTime.TotalSeconds;
                     if (!IsVisibleOnScreen())
                     {
@@ -146,16 +146,16 @@ namespace Paris.Game.Actor.Projectiles
             }
         }
 
-        public virtual void StateDead(System.FSM.FSM.StateStep i_stateStep, GameTime i_gameTime)
+        public virtual void StateDead(FSM.StateStep i_stateStep, GameTime i_gameTime)
         {
             switch (i_stateStep)
             {
-                case System.FSM.FSM.StateStep.SS_Constructor:
+                case FSM.StateStep.SS_Constructor:
                     BodyComponent.Enabled = false;
                     Animator.CurrentAnimation = 0;
                 break;
 
-                case System.FSM.FSM.StateStep.SS_Tick:
+                case FSM.StateStep.SS_Tick:
                     if (Animator.Finished)
                     {
                         Active = false;
