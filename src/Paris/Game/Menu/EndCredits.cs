@@ -29,9 +29,6 @@ namespace Paris.Game.Menu
         private const string ENDCREDITS_MUSIC = "Audio\\Music\\BGM_EndCredits";
 
         private const string ENDCREDITS_CYRUS_ANIM = "2d\\Animations\\Menus\\Ending\\Ending";
-        /// <summary>
-        /// Times both the Wait and the FlashOut phases, one second each.
-        /// </summary>
         private const float ENDCREDITS_CYRUS_WAIT_DURATION = 1f;
         private const float ENDCREDITS_CYRUS_BLINKOUT_DURATION = 1.0f;
         private const float ENDCREDITS_CYRUS_DEAD_DURATION = 10.0f;
@@ -45,7 +42,7 @@ namespace Paris.Game.Menu
         private float m_fImageDuration;
         private float m_fImageTimer;
         /// <summary>
-        /// Countdown for the current credits state; each state's Enter sets it.
+        /// Countdown for the current credits state; each state's constructor step sets it.
         /// </summary>
         private float m_fLocalTimer;
         /// <summary>
@@ -112,14 +109,14 @@ namespace Paris.Game.Menu
             // 3.9 seconds is one page's full cycle: 0.3 show, 3.0 hold, 0.3 hide and 0.3 blank.
             // With 20 pages that is 78 seconds, so each of the four images stays 19.5 seconds.
             float fDuration = CreditData.CREDITS_NAMES.Length * 3.9f;
-            m_fImageDuration = fDuration / (float) ENDCREDITS_IMAGE.Length;
+            m_fImageDuration = fDuration / ENDCREDITS_IMAGE.Length;
 
-            ContextManager pCM = ContextManager.Singleton();
+            ContextManager contextManager = ContextManager.Singleton();
             // Images are loaded once here and picked by m_iCurrentImage in Render.
             m_images = new Texture2D[ENDCREDITS_IMAGE.Length];
             for (int i = 0; i < ENDCREDITS_IMAGE.Length; ++i)
             {
-                m_images[i] = pCM.LoadContent<Texture2D> (ENDCREDITS_IMAGE[i]);
+                m_images[i] = contextManager.LoadContent<Texture2D> (ENDCREDITS_IMAGE[i]);
             }
 
             AudioManager.Singleton.PlayMusic(ENDCREDITS_MUSIC, true);
@@ -179,11 +176,11 @@ namespace Paris.Game.Menu
         {
             base.Render();
 
-            Renderer pGRP = Renderer.Singleton;
+            Renderer renderer = Renderer.Singleton;
             // Drawn before the season image, so the image sits on top wherever the two overlap.
             m_cyrus.Render();
 
-            pGRP.DrawTexture(m_images[m_iCurrentImage],
+            renderer.DrawTexture(m_images[m_iCurrentImage],
                 Vector2.Zero,
                 Vector2.Zero,
                 CreditData.CREDITS_IMAGE_POS,
@@ -202,36 +199,36 @@ namespace Paris.Game.Menu
                     // colours.
                     for (int i = 0; i < CreditData.CREDITS_NAMES[m_iCurrentCreditLine].Length; ++i)
                     {
-                        Color pCol = Color.White;
+                        Color color = Color.White;
                         // During fade-in and fade-out the _SHOW colours are used instead of the
                         // resting ones.
                         if (m_bTransition)
                         {
                             if (CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_bTitle == true)
                             {
-                                pCol = CreditData.CREDITS_TITLE_COLOR_SHOW;
+                                color = CreditData.CREDITS_TITLE_COLOR_SHOW;
                             }
                             else
                             {
-                                pCol = CreditData.CREDITS_NAME_COLOR_SHOW;
+                                color = CreditData.CREDITS_NAME_COLOR_SHOW;
                             }
                         }
                         else
                         {
                             if (CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_bTitle == true)
                             {
-                                pCol = CreditData.CREDITS_TITLE_COLOR;
+                                color = CreditData.CREDITS_TITLE_COLOR;
                             }
                             else
                             {
-                                pCol = CreditData.CREDITS_NAME_COLOR;
+                                color = CreditData.CREDITS_NAME_COLOR;
                             }
                         }
 
-                        pGRP.DrawTextAligned((int)FontData.FontType.FontType_Game,
+                        renderer.DrawTextAligned((int)FontData.FontType.FontType_Game,
                                              vPos,
                                              LocManager.Singleton.GetString(CreditData.CREDITS_NAMES[m_iCurrentCreditLine][i].m_iName),
-                                             pCol,
+                                             color,
                                              Renderer.Alignement.Centered);
 
                         vPos += CreditData.CREDITS_OFFSET;
@@ -271,8 +268,7 @@ namespace Paris.Game.Menu
                 case CyrusAnimState.Wait:
                     if (m_fCyrusTimer <= 0.0f)
                     {
-                        // FlashOut runs for ENDCREDITS_CYRUS_WAIT_DURATION seconds.
-                        m_fCyrusTimer = ENDCREDITS_CYRUS_WAIT_DURATION;
+                        m_fCyrusTimer = ENDCREDITS_CYRUS_BLINKOUT_DURATION;
                         m_cyrusAnimState++;
                     }
                 break;
@@ -309,8 +305,8 @@ namespace Paris.Game.Menu
         }
 
     /// <summary>
-    /// Passes straight to the first page on its first Execute, so pages always begin through
-    /// StateShowCredits' Enter.
+    /// Passes straight to the first page on its first tick, so pages always begin through
+    /// StateShowCredits' constructor step.
     /// </summary>
     public void StateWaitToStart (FSM.StateStep i_stateStep, GameTime i_gameTime)
     {
@@ -324,7 +320,7 @@ namespace Paris.Game.Menu
     }
 
     /// <summary>
-    /// Fade-in. Enter advances to the next page, the _SHOW colours stay for 0.3 seconds, then the
+    /// Fade-in. The constructor step advances to the next page, the _SHOW colours stay for 0.3 seconds, then the
     /// page holds in StateIdle.
     /// </summary>
     public void StateShowCredits (FSM.StateStep i_stateStep, GameTime i_gameTime)
@@ -333,7 +329,7 @@ namespace Paris.Game.Menu
         {
             case FSM.StateStep.SS_Constructor:
             {
-                m_fLocalTimer = 0.3f;
+                m_fLocalTimer = CreditData.CREDITS_SHOWHIDE_DURATION;
                 ++m_iCurrentCreditLine;
 
                 // Reaching the last page moves the character from Idle to Wait with its one-second
@@ -375,7 +371,7 @@ namespace Paris.Game.Menu
         {
             case FSM.StateStep.SS_Constructor:
             {
-                m_fLocalTimer = 3.0f;
+                m_fLocalTimer = CreditData.CREDITS_NAME_IDLE_DURATION;
             }
             break;
             case FSM.StateStep.SS_Tick:
@@ -404,7 +400,7 @@ namespace Paris.Game.Menu
         {
             case FSM.StateStep.SS_Constructor:
             {
-                m_fLocalTimer = 0.3f;
+                m_fLocalTimer = CreditData.CREDITS_SHOWHIDE_DURATION;
                 m_bTransition = true;
             }
             break;
@@ -435,7 +431,7 @@ namespace Paris.Game.Menu
         {
             case FSM.StateStep.SS_Constructor:
             {
-                m_fLocalTimer = 0.3f;
+                m_fLocalTimer = CreditData.CREDITS_HIDDEN_DURATION;
                 m_bHidden = true;
             }
             break;
