@@ -150,12 +150,12 @@ namespace Paris.Game.Actor
 
             if( m_choppie != null )
             {
-                Vector2 l_vXDelta = m_choppie.Position2D - GetAntennaPos();
-                float l_fXDeltaL = l_vXDelta.Length();
+                Vector2 l_vDelta = m_choppie.Position2D - GetAntennaPos();
+                float l_fDistance = l_vDelta.Length();
 
                 // If he's too far from Kid, read some dialog
                 float l_fAntennaRange = GetAntennaRange();
-                bool l_bIsInRange = l_fXDeltaL <= l_fAntennaRange;
+                bool l_bIsInRange = l_fDistance <= l_fAntennaRange;
 
                 if( l_bIsInRange || m_bDontLookForRange )
                 {
@@ -260,7 +260,7 @@ namespace Paris.Game.Actor
             // Draw an antenna radius for this controller
             foreach( float l_fTimer in m_fWaveTimers )
             {
-                float l_fCurrentRange = (float)l_fTimer;
+                float l_fCurrentRange = l_fTimer;
                 float l_fAntennaRange = GetAntennaRange();
 
                 float l_fRangeRatio = ParisMath.ClampValue( l_fCurrentRange / KID_WAVE_TIME, 0, 1 );
@@ -268,8 +268,7 @@ namespace Paris.Game.Actor
                 
                 if( !l_bSkipFrame )
                 {
-                    Color l_waveColor = KID_WAVE_START_COLOR;
-                    l_renderer.DrawCircle( GetAntennaPos(), l_fRangeRatio * l_fAntennaRange, l_waveColor );
+                    l_renderer.DrawCircle( GetAntennaPos(), l_fRangeRatio * l_fAntennaRange, KID_WAVE_START_COLOR );
                 }
             }
         }

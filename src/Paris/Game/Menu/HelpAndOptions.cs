@@ -115,8 +115,8 @@ namespace Paris.Game.Menu
         private Destination m_destination;
         private int m_iCreditPage = 0;
         private float m_fCreditTimer = 0;
-        private const int HELPTIONS_NB_CREDITS_PAGE = 3;
-        private const float HELPTIONS_CREDITS_PAGE_DURATION = 10;
+        private const int HELPOPTIONS_NB_CREDITS_PAGE = 3;
+        private const float HELPOPTIONS_CREDITS_PAGE_DURATION = 10;
 
         private HelpState m_currentState = HelpState.Unhandled;
 
@@ -796,7 +796,7 @@ namespace Paris.Game.Menu
                         m_bLanguageChanged = LocManager.Singleton.CurrentLanguage != m_iCurrentLanguage;
                         LocManager.Singleton.CurrentLanguage = m_iCurrentLanguage;
 
-                        SaveSystemBase.Singleton.RequestSave((SaveBase)GameInfo.Singleton.Save, GameInfo.Singleton.Players[0].m_controller.GetPlayerIndex());
+                        SaveSystemBase.Singleton.RequestSave(GameInfo.Singleton.Save, GameInfo.Singleton.Players[0].m_controller.GetPlayerIndex());
 
                         m_fsm.ChangeState(StateTurnPage);
                     }
@@ -842,7 +842,7 @@ namespace Paris.Game.Menu
                     break;
                 case FSM.StateStep.SS_Constructor:
                     m_currentState = HelpState.CreditsIdle;
-                    m_fCreditTimer = HELPTIONS_CREDITS_PAGE_DURATION;
+                    m_fCreditTimer = HELPOPTIONS_CREDITS_PAGE_DURATION;
                     break;
                 case FSM.StateStep.SS_Tick:
                     m_credits.Tick(i_gameTime);
@@ -872,7 +872,7 @@ namespace Paris.Game.Menu
                     m_credits.Tick(i_gameTime);
                     if (m_credits.Finished)
                     {
-                        if (m_iCreditPage + 1 >= HELPTIONS_NB_CREDITS_PAGE || m_destination == Destination.HelpOptions)
+                        if (m_iCreditPage + 1 >= HELPOPTIONS_NB_CREDITS_PAGE || m_destination == Destination.HelpOptions)
                         {
                             m_destination = Destination.HelpOptions;
                             m_fsm.ChangeState(StateTurnPage);

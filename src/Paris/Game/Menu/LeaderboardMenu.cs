@@ -53,9 +53,9 @@ namespace Paris.Game.Menu
         private LeaderboardData.LeaderboardType m_showingLeaderBoard;
         LeaderboardData.LeaderboardType m_nextLeaderboard;
         bool m_bIdle;
-        private Microsoft.Xna.Framework.Graphics.Texture2D m_filterButton;
-        private Microsoft.Xna.Framework.Graphics.Texture2D m_selectionBar;
-        private List<Microsoft.Xna.Framework.Graphics.Texture2D> m_arrow = new List<Microsoft.Xna.Framework.Graphics.Texture2D>();
+        private Texture2D m_filterButton;
+        private Texture2D m_selectionBar;
+        private List<Texture2D> m_arrow = new List<Texture2D>();
         private Vector2 m_vFilterTextPos = Vector2.Zero;
         int m_iShowingStart;
         int m_iSelection;
@@ -321,7 +321,7 @@ namespace Paris.Game.Menu
                     if (Renderer.Singleton.IsMouseVisible)
                     {
                         Vector2 mousePos = InputManager.Singleton.GetMousePosition();
-                        float sqrMovement = InputManager.Singleton.GetMouseDeltaPosition().Length();
+                        float movement = InputManager.Singleton.GetMouseDeltaPosition().Length();
                         if (InputManager.Singleton.IsMouseLeftJustReleased())
                         {
                             for (int i = 0; i < (int)ArrowType.Count; i++)
@@ -354,7 +354,7 @@ namespace Paris.Game.Menu
                             }
 
                         }
-                        else if (sqrMovement > 1.0f)
+                        else if (movement > 1.0f)
                         {
                             if(LEADERBOARD_SCORE_ZONE.Contains((int)mousePos.X, (int)mousePos.Y))
                             {

@@ -40,7 +40,7 @@ namespace Paris.Game.Menu
             }
         }
 
-        private static LogoInfo[] m_logos = new LogoInfo[]
+        private static LogoInfo[] ms_logos = new LogoInfo[]
         {
             new LogoInfo("Global\\Tribute\\Tribute", true, "Global\\TributeLogoSFX", new Vector2(64, 67), 5.0f, new Color(255,255,255))
         };
@@ -59,7 +59,7 @@ namespace Paris.Game.Menu
 
         private bool HasNextLogo
         {
-            get { return m_iNextLogoID < m_logos.Length; }
+            get { return m_iNextLogoID < ms_logos.Length; }
         }
 
         public override Color ClearColor
@@ -171,17 +171,17 @@ namespace Paris.Game.Menu
             {
                 ContextManager ctxMgr = ContextManager.Singleton();
 
-                m_vLogoPos = m_logos[m_iNextLogoID].m_vPosition;
+                m_vLogoPos = ms_logos[m_iNextLogoID].m_vPosition;
 
-                if (m_logos[m_iNextLogoID].m_bAnimated)
+                if (ms_logos[m_iNextLogoID].m_bAnimated)
                 {
-                    m_animatedLogo.AnimationSetPath = m_logos[m_iNextLogoID].m_sPath;
+                    m_animatedLogo.AnimationSetPath = ms_logos[m_iNextLogoID].m_sPath;
                     m_animatedLogo.CurrentAnimation = 0;
                     m_animatedLogo.SetPosition(m_vLogoPos);
                 }
                 else
                 {
-                    m_currentLogo = ctxMgr.LoadContent<Texture2D>(m_logos[m_iNextLogoID].m_sPath);
+                    m_currentLogo = ctxMgr.LoadContent<Texture2D>(ms_logos[m_iNextLogoID].m_sPath);
                     m_animatedLogo.Visible = false;
                 }
 
@@ -192,14 +192,14 @@ namespace Paris.Game.Menu
                 m_sfx = null;
                 m_bStartedSfx = false;
 
-                if (m_logos[m_iNextLogoID].m_sSfx != "")
+                if (ms_logos[m_iNextLogoID].m_sSfx != "")
                 {
-                    SoundEffect sfx = ctxMgr.LoadContent<SoundEffect>(m_logos[m_iNextLogoID].m_sSfx);
+                    SoundEffect sfx = ctxMgr.LoadContent<SoundEffect>(ms_logos[m_iNextLogoID].m_sSfx);
                     m_sfx = sfx.CreateInstance();
                 }
 
-                m_fLogoTimer = m_logos[m_iNextLogoID].m_fDuration;
-                m_clearColor = m_logos[m_iNextLogoID].m_clearColor;
+                m_fLogoTimer = ms_logos[m_iNextLogoID].m_fDuration;
+                m_clearColor = ms_logos[m_iNextLogoID].m_clearColor;
                 ++m_iNextLogoID;
             }
         }

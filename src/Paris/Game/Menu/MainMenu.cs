@@ -29,7 +29,7 @@ namespace Paris.Game.Menu
 		private const string MAINMENU_TITLE						= "2d\\Animations\\Menus\\Main\\Title\\Title";
 		private const int MAINMENU_TITLE_HIT_FRAME				= 15;
 		private const int MAINMENU_TITLE_IMPACT_FRAME			= 17;
-		private const float MAINMENU_PRESSSTART_BLINK_DURACTION	= 1.0f;
+		private const float MAINMENU_PRESSSTART_BLINK_DURATION	= 1.0f;
 		private const float MAINMENU_CAMERA_SPEED				= 1.0f;
 		private static readonly Vector2 MAINMENU_SELECTION_START_POS	= new Vector2(192.0f, 76.0f);
 		private static readonly Vector2 MAINMENU_SELECTION_OFFSET		= new Vector2(0.0f, 21.0f);
@@ -443,7 +443,7 @@ namespace Paris.Game.Menu
 			switch (i_stateStep)
 			{
 				case FSM.StateStep.SS_Constructor:
-					m_fLocalTimer				= MAINMENU_PRESSSTART_BLINK_DURACTION;
+					m_fLocalTimer				= MAINMENU_PRESSSTART_BLINK_DURATION;
 					m_bBlinkedOut				= false;
 					m_fAttractModeDelay			= MAINMENU_ATTRACTMODE_DELAY;
 					break;
@@ -451,7 +451,7 @@ namespace Paris.Game.Menu
 					m_fLocalTimer				-= (float)i_gameTime.ElapsedGameTime.TotalSeconds;
 					if (m_fLocalTimer <= 0.0f)
 					{
-						m_fLocalTimer = MAINMENU_PRESSSTART_BLINK_DURACTION;
+						m_fLocalTimer = MAINMENU_PRESSSTART_BLINK_DURATION;
 						m_bBlinkedOut = !m_bBlinkedOut;
 					}
 

@@ -55,20 +55,20 @@ namespace Paris.Game.Menu
 
         public MenuBase(Buttons i_activeButtons, String i_sBackground)
         {
-            ContextManager g_contextMgr = ContextManager.Singleton();
+            ContextManager contextManager = ContextManager.Singleton();
             m_bActiveButtons = i_activeButtons;
             if(i_sBackground != "")
             {
-                m_backgroundTxt = g_contextMgr.LoadContent<Texture2D>(i_sBackground);
+                m_backgroundTxt = contextManager.LoadContent<Texture2D>(i_sBackground);
             }
 
             if (!Constants.USEBIGFILE || LoadingScreen.Loaded)
             {
-                m_buttonATxt = g_contextMgr.LoadContent<Texture2D>(MENUBASE_BUTTON_A);
-                m_keyJTxt = g_contextMgr.LoadContent<Texture2D>(MENUBASE_KEY_J);
+                m_buttonATxt = contextManager.LoadContent<Texture2D>(MENUBASE_BUTTON_A);
+                m_keyJTxt = contextManager.LoadContent<Texture2D>(MENUBASE_KEY_J);
 
-                m_buttonBTxt = g_contextMgr.LoadContent<Texture2D>(MENUBASE_BUTTON_B);
-                m_keyKTxt = g_contextMgr.LoadContent<Texture2D>(MENUBASE_KEY_K);
+                m_buttonBTxt = contextManager.LoadContent<Texture2D>(MENUBASE_BUTTON_B);
+                m_keyKTxt = contextManager.LoadContent<Texture2D>(MENUBASE_KEY_K);
             }
 
 

@@ -21,14 +21,14 @@ namespace Paris.Game.Menu
 {
     public class TitleScreen : MenuBase
     {
-        private const float              TITLESCREEN_FADE_DURACTION = 1.0f;
+        private const float              TITLESCREEN_FADE_DURATION = 1.0f;
         private const String             TITLESCREEN_LOGO = "2d\\Animations\\title\\Title";          // The title's name
         private const int                TITLESCREEN_FRAME_TO_PLAY_SND = 13;              // Sound played during the anim
 
         private static readonly Vector2  TITLESCREEN_LOGO_POS = new Vector2(86, 22);      // The title's position
         private static readonly Vector2  TITLESCREEN_PRESSSTART_POS = new Vector2(192, 161);      // Pressstart's position
 
-        private float                    m_fLocalTimer = TITLESCREEN_FADE_DURACTION;
+        private float                    m_fLocalTimer = TITLESCREEN_FADE_DURATION;
         private AnimatedObject2d         m_title = new AnimatedObject2d();
         private Boolean                  m_bBlinkedOut;
         private Boolean                  m_bRequestStart;            // for when we need to wait on the save system to be ready
@@ -83,7 +83,7 @@ namespace Paris.Game.Menu
                     m_fLocalTimer -= (float)i_gameTime.ElapsedGameTime.TotalSeconds;
                     if(m_fLocalTimer <= 0)
                     {
-                        m_fLocalTimer = TITLESCREEN_FADE_DURACTION;
+                        m_fLocalTimer = TITLESCREEN_FADE_DURATION;
                         m_bBlinkedOut = !m_bBlinkedOut;
                     }
                     
@@ -163,17 +163,17 @@ namespace Paris.Game.Menu
         {
             base.Render();
 
-            int scale = (int)FontData.FontType.FontType_Debug;
+            int font = (int)FontData.FontType.FontType_Debug;
             Renderer renderer = Renderer.Singleton;
 
             m_title.Render();
-            renderer.DrawTextAligned(scale, TITLESCREEN_COPY_LINE1_POS, TITLESCREEN_COPY_LINE_1, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Centered);
-            renderer.DrawTextAligned(scale, TITLESCREEN_COPY_LINE2_POS, TITLESCREEN_COPY_LINE_2, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Centered);
+            renderer.DrawTextAligned(font, TITLESCREEN_COPY_LINE1_POS, TITLESCREEN_COPY_LINE_1, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Centered);
+            renderer.DrawTextAligned(font, TITLESCREEN_COPY_LINE2_POS, TITLESCREEN_COPY_LINE_2, TITLESCREEN_TEXT_COLOR, Renderer.Alignement.Centered);
             if(!m_bBlinkedOut && m_title.Finished)
             {
                 Vector2 pos = TITLESCREEN_PRESSSTART_POS;
-                pos.X -= renderer.MeasureString(scale, TITLESCREEN_PRESSSTART_TXT).X / 2;
-                renderer.DrawText(scale, pos, TITLESCREEN_PRESSSTART_TXT, TITLESCREEN_TEXT_COLOR);
+                pos.X -= renderer.MeasureString(font, TITLESCREEN_PRESSSTART_TXT).X / 2;
+                renderer.DrawText(font, pos, TITLESCREEN_PRESSSTART_TXT, TITLESCREEN_TEXT_COLOR);
             }
         }
     }

@@ -126,7 +126,7 @@ namespace Paris.Game.Trigger
 
             if (Selected)
             {
-                Renderer pGRP = Renderer.Singleton;
+                Renderer renderer = Renderer.Singleton;
                 // Zone is relative to the object, so it is shifted by the object's screen position
                 // (world position minus camera) before drawing.
                 Vector2 v = Position2D - Scene2d.Active.GameCamera.Position2D;
@@ -134,7 +134,7 @@ namespace Paris.Game.Trigger
                 Rectangle rZone=m_zone;
                 rZone.X += (int)v.X;
                 rZone.Y += (int)v.Y;
-                 pGRP.DrawRectangle(rZone, Color.Red);
+                 renderer.DrawRectangle(rZone, Color.Red);
             }
         }
 

@@ -74,8 +74,7 @@ namespace Paris.Game.Menu.Control
 
         public override Rectangle GetSelectionZone(Vector2 i_vPos, bool i_bCentered)
         {
-            Rectangle r = Animator.GetCurrentFrameRect();
-            return r;
+            return Animator.GetCurrentFrameRect();
         }
         #endregion
 
