@@ -87,7 +87,7 @@ namespace Paris.Game.Menu
 			base.Render();
 
 			// Clear the screen
-			Renderer.Singleton.DrawBox(new Microsoft.Xna.Framework.Rectangle(0,
+			Renderer.Singleton.DrawBox(new Rectangle(0,
 																			 0,
 																			 (int)Constants.GAME_SCREENSIZE.X,
 																			 (int)Constants.GAME_SCREENSIZE.Y), Color.Black);

@@ -150,14 +150,14 @@ namespace Paris.System.Helper
 
         public int GetSelection(Vector2 l_vPos)
         {
-            Microsoft.Xna.Framework.Rectangle rect =
-                new Microsoft.Xna.Framework.Rectangle(
+            Rectangle rect =
+                new Rectangle(
                    (int)l_vPos.X, (int)l_vPos.Y,
                     m_iWidthMax, SelectionOffset);
 
             int iSelection = -1;
 
-            Microsoft.Xna.Framework.Point p = new Microsoft.Xna.Framework.Point((int)InputManager.Singleton.GetMousePosition().X, (int)InputManager.Singleton.GetMousePosition().Y);
+            Point p = new Point((int)InputManager.Singleton.GetMousePosition().X, (int)InputManager.Singleton.GetMousePosition().Y);
 
             for (int i = 0; i < Count; i++)
             {
