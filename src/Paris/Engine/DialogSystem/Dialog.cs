@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Paris.Engine.AnimationData;
 using Paris.Engine.Controller;
 using Paris.Engine.Context; 
 using Paris.Engine.Graphics;
@@ -427,12 +428,12 @@ namespace Paris.Engine.DialogSystem
 
             if (bLastLine && m_choiceList != null)
             {
-                m_moreArrowAnim.CurrentAnimation = 1;
+                m_moreArrowAnim.CurrentAnimation = (int)ArrowAnimList.Select;
                 m_moreArrowAnim.SetPosition(m_vChoicePos[m_iSelectedChoice] - DIALOG_CHOICE_ARROW_OFFSET + Offset);
             }
             else
             {
-                m_moreArrowAnim.CurrentAnimation = 0;
+                m_moreArrowAnim.CurrentAnimation = (int)ArrowAnimList.Moretext;
                 m_moreArrowAnim.SetPosition(m_vArrowPos + Offset);
             }
         }
