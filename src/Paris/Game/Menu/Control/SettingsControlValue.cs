@@ -224,7 +224,7 @@ namespace Paris.Game.Menu.Control
                 {
                     vDrawPos.X = vDrawPos.X + SETTINGSCONTROL_SETTINGS_INFO_OFFSET_X;                    
                 }
-                if (CurrentAnimation != 0 && CurrentAnimation != 1)
+                if (CurrentAnimation != (int)SettingsControl.State.Hide && CurrentAnimation != (int)SettingsControl.State.Appear)
                 {
                     Vector2 vTextSize = renderer.MeasureString(FontType, m_sValue);
                     vDrawPos.X = vDrawPos.X - (vTextSize.X / 2f);
